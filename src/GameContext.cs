@@ -274,8 +274,9 @@ public class GameContext : MonoBehaviour
 	
 	System.Collections.IEnumerator Start()
 	{
-		// Waits until InitSaveData has been called, since the camera mode and language checks read
-		// m_GameSave.
+		// The save is read here, once GameSingleton.Instance is set, since the default save needs the
+		// AssetHolder. The camera mode and language checks below read m_GameSave.
+		InitSaveData();
 		while(!IsSaveDataLoaded())
 			yield return new WaitForEndOfFrame();
 		

@@ -10,6 +10,7 @@ public class Loading : MonoBehaviour
 	void Awake()
 	{
 		// The Loading object must stay inactive, until handled by the LevelLoader.
+		GameSingleton.Instance.loading = this;
 		gameObject.SetActiveRecursively(false);
 	}
 	

@@ -6,7 +6,9 @@ public enum Environment
 	Seaport,
 	City,
 	Desert,
-	DarkCity
+	DarkCity,
+	Country,
+	Mountain
 };
 
 [AddComponentMenu("Crazy Cars/Track Config")]

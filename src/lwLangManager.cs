@@ -7,9 +7,9 @@ using UnityEngine;
 /// language changes. The object survives scene loads.
 /// </summary>
 [AddComponentMenu("Crazy Cars/Lang/Manager")]
-public class LangManager : MonoBehaviour
+public class lwLangManager : MonoBehaviour
 {
-	private static LangManager s_instance = null;
+	private static lwLangManager s_instance = null;
 		
 	private int 						m_nCurrentLanguage;
 
@@ -17,10 +17,21 @@ public class LangManager : MonoBehaviour
 
 	private List<string> 				m_langs;
 	private List<Dictionary<string, string>> m_texts;
+	private List<string>				m_textFiles = new List<string>();
 		
 	private LanguageChangedDelegate m_languageDelegate;
 	
-	public static LangManager Instance
+	public static lwLangManager GetInstance()
+	{
+		return Instance;
+	}
+
+	public bool IsInitialized
+	{
+		get { return m_bIsInitialized; }
+	}
+
+	public static lwLangManager Instance
 	{
 		get
 		{
@@ -28,7 +39,7 @@ public class LangManager : MonoBehaviour
 			if (s_instance == null)
 			{
 				GameObject go = new GameObject("LangManager");
-				s_instance = go.AddComponent<LangManager>();
+				s_instance = go.AddComponent<lwLangManager>();
 				DontDestroyOnLoad(go);
 			}
 			return s_instance;
@@ -67,12 +78,15 @@ public class LangManager : MonoBehaviour
 
 			// Passing null as the dictionary makes ParseCSV fill m_langs from the first column
 			// instead.
-			ParseCSV("Langs", 0, null);
+			ParseCSV("Texts/Langs", 0, null);
 
 			for (int i = 0; i < m_langs.Count; ++i)
 			{
 				m_texts.Add(new Dictionary<string, string>());
-				ParseCSV("Texts", i, m_texts[i]);
+				foreach (string sFile in m_textFiles)
+				{
+					ParseCSV(sFile, i, m_texts[i]);
+				}
 			}
 
 			m_bIsInitialized = true;
@@ -84,9 +98,33 @@ public class LangManager : MonoBehaviour
 		}
 	}
 
-	void ParseCSV(string sName, int nColumn, Dictionary<string, string> dictionnary)
+	/// <summary>
+	/// Adds a text table (a Resources path such as "Texts/Texts") to every language.
+	/// </summary>
+	public void AddTextFile(string sPath)
 	{
-		string xmlPath = "Texts/" + sName;
+		m_textFiles.Add(sPath);
+		for (int i = 0; i < m_langs.Count; ++i)
+		{
+			ParseCSV(sPath, i, m_texts[i]);
+		}
+	}
+
+	public int GetLanguageCount()
+	{
+		return m_langs.Count;
+	}
+
+	/// <summary>
+	/// The code of language nId, as the first column of Texts/Langs gives it ("EN", "FR"...).
+	/// </summary>
+	public static string GetLanguageName(int nId)
+	{
+		return GetInstance().m_langs[nId];
+	}
+
+	void ParseCSV(string xmlPath, int nColumn, Dictionary<string, string> dictionnary)
+	{
 		string xmlString = null;
 
 		//Extract XML

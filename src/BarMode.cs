@@ -1,0 +1,8 @@
+public enum BarMode
+{
+	None,
+	Color,
+	Sticker,
+	Upgrade,
+	Lang
+}

@@ -1,0 +1,36 @@
+/// <summary>
+/// Indexes of a car's sound clips in Clips.clips.
+/// </summary>
+public enum CLIP
+{
+	MOTOR_LO,
+	MOTOR_ME,
+	MOTOR_CO,
+	DRIFT,
+	TUN_LOOP,
+	WIND,
+	FRIC,
+	BOOST_ON,
+	BOOST_LOOP,
+	BOOST_OFF,
+	BOOST_ON2,
+	BOOST_LOOP2,
+	BOOST_OFF2,
+	BRAKE,
+	IN_SUC,
+	GEARS,
+	COL_CAR,
+	COL_OBS,
+	COL_TUN,
+	COL_WAL,
+	CASH,
+	EMPTY_BOOST,
+	GAIN_BOOST,
+	LANDING,
+	TRUCK_ENTER,
+	TRUCK_QUIT,
+	YEAH1,
+	YEAH2,
+	YEAH3,
+	SLOW_MOTION
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// The sound set of one car, held in AssetHolder.CarClipsArray_Prefab: clips indexed by CLIP
+/// and the engine sound tuning.
+/// </summary>
+[AddComponentMenu("Crazy Cars/Car/Clips")]
+public class Clips : MonoBehaviour
+{
+	public AudioClip[] clips;
+	public CarSoundData data;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Kinds of obstacle placed on the road.
+/// </summary>
+public enum Obstacle
+{
+	Accident,
+	RoadWorks
+}

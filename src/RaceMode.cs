@@ -1,0 +1,6 @@
+public enum RaceMode
+{
+	FreeRun,
+	Career,
+	Multi
+}

@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// The game's UDP link between players on this machine (prefab "Network/UDPNetwork", with
+/// NetRcpMsg). Host listens on 127.0.0.1 at the port of the PlayerPrefs setting "NetPort"
+/// (default 25000) and is player 0; Join sends "HELLO" there and gets "WELCOME id". Messages are
+/// short text datagrams, polled each frame without blocking: the host relays what a client sends
+/// to the other clients, and hands every message to NetRcpMsg.
+/// </summary>
+[AddComponentMenu("Crazy Cars/Network/UDP Connection")]
+public class UDPConnection : MonoBehaviour
+{
+	public const int DEFAULT_PORT = 25000;
+	public const int MAX_PLAYERS = 4;
+
+	private UdpClient m_Client;
+	private IPEndPoint m_HostEndPoint;
+	private List<IPEndPoint> m_Peers = new List<IPEndPoint>();
+
+	public bool IsHost { get; private set; }
+	public bool IsConnected { get; private set; }
+
+	public static int Port
+	{
+		get { return PlayerPrefs.GetInt("NetPort", DEFAULT_PORT); }
+	}
+
+	public void Host()
+	{
+		Disconnect();
+		try
+		{
+			m_Client = new UdpClient(new IPEndPoint(IPAddress.Loopback, Port));
+		}
+		catch (SocketException e)
+		{
+			Debug.LogWarning("UDP host failed on port " + Port + ": " + e.Message);
+			return;
+		}
+		IsHost = true;
+		IsConnected = true;
+
+		GameContext context = GameSingleton.Instance.context;
+		context.nNetPlayerId = 0;
+		SetPlayerCount(context, 1);
+	}
+
+	public void Join()
+	{
+		Disconnect();
+		m_Client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+		m_HostEndPoint = new IPEndPoint(IPAddress.Loopback, Port);
+		IsHost = false;
+		SendTo("HELLO", m_HostEndPoint);
+	}
+
+	public void Disconnect()
+	{
+		if (m_Client != null)
+		{
+			if (!IsHost && m_HostEndPoint != null && IsConnected)
+			{
+				SendTo("BYE", m_HostEndPoint);
+			}
+			m_Client.Close();
+			m_Client = null;
+		}
+		m_Peers.Clear();
+		m_HostEndPoint = null;
+		IsHost = false;
+		IsConnected = false;
+	}
+
+	/// <summary>
+	/// Sends a message to every other player (through the host for a client).
+	/// </summary>
+	public void Send(string sMessage)
+	{
+		if (m_Client == null)
+		{
+			return;
+		}
+		if (IsHost)
+		{
+			foreach (IPEndPoint peer in m_Peers)
+			{
+				SendTo(sMessage, peer);
+			}
+		}
+		else if (m_HostEndPoint != null)
+		{
+			SendTo(sMessage, m_HostEndPoint);
+		}
+	}
+
+	private void SendTo(string sMessage, IPEndPoint endPoint)
+	{
+		byte[] data = Encoding.UTF8.GetBytes(sMessage);
+		try
+		{
+			m_Client.Send(data, data.Length, endPoint);
+		}
+		catch (SocketException e)
+		{
+			Debug.LogWarning("UDP send failed: " + e.Message);
+		}
+	}
+
+	private void Update()
+	{
+		while (m_Client != null && m_Client.Available > 0)
+		{
+			IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+			byte[] data;
+			try
+			{
+				data = m_Client.Receive(ref from);
+			}
+			catch (SocketException)
+			{
+				// A datagram refused by a closed port; nothing to read.
+				continue;
+			}
+			Receive(Encoding.UTF8.GetString(data), from);
+		}
+	}
+
+	private void Receive(string sMessage, IPEndPoint from)
+	{
+		GameContext context = GameSingleton.Instance.context;
+		if (GameContext.NET_USE_DEBUG_LOG)
+		{
+			GameContext.NetDebugLog = "recv " + sMessage;
+		}
+
+		if (IsHost)
+		{
+			if (sMessage == "HELLO")
+			{
+				if (!m_Peers.Contains(from) && m_Peers.Count < MAX_PLAYERS - 1)
+				{
+					m_Peers.Add(from);
+					SendTo("WELCOME " + m_Peers.Count, from);
+					SetPlayerCount(context, m_Peers.Count + 1);
+					Send("PLAYERS " + (m_Peers.Count + 1));
+				}
+				return;
+			}
+			if (sMessage == "BYE")
+			{
+				m_Peers.Remove(from);
+				return;
+			}
+			// Relay a client's message to the other clients.
+			foreach (IPEndPoint peer in m_Peers)
+			{
+				if (!peer.Equals(from))
+				{
+					SendTo(sMessage, peer);
+				}
+			}
+		}
+		else
+		{
+			string[] words = sMessage.Split(' ');
+			if (words[0] == "WELCOME" && words.Length > 1)
+			{
+				context.nNetPlayerId = int.Parse(words[1]);
+				IsConnected = true;
+				return;
+			}
+			if (words[0] == "PLAYERS" && words.Length > 1)
+			{
+				SetPlayerCount(context, int.Parse(words[1]));
+				return;
+			}
+		}
+
+		NetRcpMsg msg = GetComponent<NetRcpMsg>();
+		if (msg != null)
+		{
+			msg.Receive(sMessage);
+		}
+	}
+
+	/// <summary>
+	/// Sizes the context's table of the other players (ids 0..count-1 but the local one), keeping
+	/// what was already received.
+	/// </summary>
+	private static void SetPlayerCount(GameContext context, int nPlayerCount)
+	{
+		int nOtherCount = Mathf.Max(0, nPlayerCount - 1);
+		GameContext.ConcurrentData[] others = new GameContext.ConcurrentData[MAX_PLAYERS - 1];
+		for (int i = 0; i < others.Length; ++i)
+		{
+			if (context.others != null && i < context.others.Length && i < context.nOtherCount)
+			{
+				others[i] = context.others[i];
+			}
+			else
+			{
+				others[i].Reset();
+			}
+		}
+		context.others = others;
+		context.nOtherCount = nOtherCount;
+	}
+
+	private void OnDestroy()
+	{
+		Disconnect();
+	}
+}

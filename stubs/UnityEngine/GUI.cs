@@ -1,0 +1,41 @@
+// Stand-in for the Unity engine's GUI, GUILayout, GL and Gizmos (UnityEngine), written for this game's scripts.
+// Nothing is drawn. A button reports a press when the host called GUI.SimulatePress(label) before the frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class GUI
+    {
+        static readonly HashSet<string> s_Pressed = new HashSet<string>();
+
+        // Host: the button with this label is pressed during the next frame's OnGUI.
+        public static void SimulatePress(string text) { if (text != null) s_Pressed.Add(text); }
+
+        // Engine: called at the end of each frame.
+        internal static void EndFrame() => s_Pressed.Clear();
+
+        internal static bool Pressed(string text) => text != null && s_Pressed.Contains(text);
+
+        public static bool Button(Rect position, string text) => Pressed(text);
+    }
+
+    public sealed class GUILayout
+    {
+        public static void BeginVertical() { }
+        public static void EndVertical() { }
+        public static bool Button(string text) => GUI.Pressed(text);
+    }
+
+    public sealed class GL
+    {
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+    }
+
+    public sealed class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine's MonoBehaviour (UnityEngine), written for this game's scripts.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool m_started, m_enableSent;
+
+        public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
+        public void StopAllCoroutines() => EngineHost.StopCoroutines(this, null);
+
+        public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time, -1f);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
+        public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
+        public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
+    }
+}

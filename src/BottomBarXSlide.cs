@@ -1124,7 +1124,7 @@ public class BottomBarXSlide : MonoBehaviour
 
                 // The price is shown only for levels the context reports as unlockable, read from
                 // UpgradePrices[nCurrentIdx][i].
-                if (m_context.IsUpgradeUnlockable(m_context.selectedCar, nCurrentIdx, i))
+                if (m_context.IsUpgradeUnlockable(m_context.selectedCar, nCurrentIdx, i + 1))
                 {
                     //If it can be unlocked, display the price
                     butArray[i].GetComponent<LockDollar>().m_spTextDollar.Text = "$" + AssetHolder.get().Car_Custom.carPrices[nCurrentCar].UpgradePrices[nCurrentIdx][i].ToString();
@@ -1165,7 +1165,7 @@ public class BottomBarXSlide : MonoBehaviour
                     {
                         // A click selects the level only if IsUpgradeUnlocked returns nonzero, the
                         // level is unlockable, and its price does not exceed the player's cash.
-                        if (m_context.IsUpgradeUnlocked(m_context.selectedCar, nCurrentIdx, i) == 0 || !m_context.IsUpgradeUnlockable(m_context.selectedCar, nCurrentIdx, i) || AssetHolder.get().Car_Custom.carPrices[m_context.selectedCar].UpgradePrices[nCurrentIdx][i] > m_context.GetPlayerCash())
+                        if (m_context.IsUpgradeUnlocked(m_context.selectedCar, nCurrentIdx, i + 1) == 0 || !m_context.IsUpgradeUnlockable(m_context.selectedCar, nCurrentIdx, i + 1) || AssetHolder.get().Car_Custom.carPrices[m_context.selectedCar].UpgradePrices[nCurrentIdx][i] > m_context.GetPlayerCash())
                         {
                             butArray[i].SetControlState(UIButton.CONTROL_STATE.NORMAL); //if try to unlock a button that can't be unlocked
                         }

@@ -24,6 +24,7 @@ public class GameBuild : IGameBuild
 		case "Logos": BootLevels.BuildLogos(); break;
 		case "VideoPCTrailer": BootLevels.BuildTrailer(); break;
 		case "Loading": BootLevels.BuildLoading(); break;
+		case "menu": MenuLevel.Build(); break;
 		}
 	}
 

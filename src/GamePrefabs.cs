@@ -14,7 +14,10 @@ public static class GamePrefabs
 		using(EngineHost.PrefabScope())
 		{
 			GameObject car = new GameObject("MenuCar" + nCar);
-			car.AddComponent<MeshRenderer>();
+			MeshRenderer body = car.AddComponent<MeshRenderer>();
+			body.sharedMaterial = new Material(Shader.Find("Diffuse"));
+			car.AddComponent<lwCar_Custom>().BodyRenderers = new Renderer[] { body };
+			car.AddComponent<lwCar_Upgrades>();
 			return car;
 		}
 	}
@@ -26,7 +29,9 @@ public static class GamePrefabs
 	{
 		using(EngineHost.PrefabScope())
 		{
-			return new GameObject("Car" + nCar);
+			GameObject car = new GameObject("Car" + nCar);
+			car.AddComponent<lwCar_Gameplay>();
+			return car;
 		}
 	}
 }

@@ -420,6 +420,9 @@ public class Menu : MonoBehaviour
 
                     btn.SetValueChangedDelegate(CreditsClicked);
                     StartCoroutine(CheckStateChanges(btn));
+                    // Start sets m_creditsScroller only two frames after this runs, so it is
+                    // fetched here for the event below.
+                    m_creditsScroller = GetComponent<CreditsScroller>();
                     if(m_creditsScroller)
                     {
                         // The scroller raises CreditsFinishedEvent when its scroll ends, and

@@ -275,7 +275,15 @@ namespace UnityEngine
         }
 
         // Deepest contact of a sphere (now at c, at pc before this step's motion) with the triangles.
-        internal bool SphereContact(Vector3 c, Vector3 pc, float r, out Vector3 p, out Vector3 n, out float depth)
+        // Triangles whose bounds meet a box (candidates for SphereContact).
+        internal void Near(Vector3 min, Vector3 max, List<int> list)
+        {
+            list.Clear();
+            int nt = data.tmin.Length;
+            for (int i = 0; i < nt; i++) if (Geo.Overlap(min, max, data.tmin[i], data.tmax[i])) list.Add(i);
+        }
+
+        internal bool SphereContact(Vector3 c, Vector3 pc, float r, List<int> near, out Vector3 p, out Vector3 n, out float depth)
         {
             p = n = Vector3.zero; depth = 0f;
             bool found = false;
@@ -283,8 +291,7 @@ namespace UnityEngine
             float ml = mv.magnitude;
             bool sweep = ml > r * 0.5f;
             Vector3 smin = Vector3.Min(c, pc) - Vector3.one * r, smax = Vector3.Max(c, pc) + Vector3.one * r;
-            int nt = data.tmin.Length;
-            for (int i = 0; i < nt; i++)
+            foreach (int i in near)
             {
                 if (!Geo.Overlap(smin, smax, data.tmin[i], data.tmax[i])) continue;
                 Vector3 a = data.wv[data.tri[3 * i]], b = data.wv[data.tri[3 * i + 1]], cc = data.wv[data.tri[3 * i + 2]];

@@ -7,6 +7,7 @@
 //  3. contacts: each collider on a body stands as a few spheres (Collider.Samples) tested against the exact shape of the
 //     other collider (box, sphere, capsule, or mesh triangles; also swept along the step's motion so fast bodies do not
 //     pass through walls). Penetration is pushed out and the normal velocity removed (no bounce, friction 0.4);
+//     A body held by a Joint is not pushed by contacts (it meets others as a moving wall); its contacts are reported.
 //  4. joints hold their bodies; OnCollisionEnter/Stay/Exit and OnTriggerEnter/Stay/Exit are sent to the colliders'
 //     and bodies' GameObjects. Collisions need a dynamic body on one side; triggers a body (kinematic too) on one side.
 using System;
@@ -166,11 +167,10 @@ namespace UnityEngine
         static Dictionary<long, Pair> s_pairs = new Dictionary<long, Pair>();
         static Dictionary<long, Collider[]> s_triggers = new Dictionary<long, Collider[]>();
         static readonly List<Sph> s_tmp = new List<Sph>();
+        static readonly List<int> s_near = new List<int>();
 
-        public static long[] PROF = new long[10];
         internal static void Step(float dt)
         {
-            var sw = System.Diagnostics.Stopwatch.StartNew();
             if (dt <= 0f) return;
             if (EngineHost.FrameCount < s_lastFrame) { s_pairs.Clear(); s_triggers.Clear(); }
             s_lastFrame = EngineHost.FrameCount;
@@ -179,7 +179,9 @@ namespace UnityEngine
             List<Collider> cols = Colliders();
             List<Rigidbody> bodies = EngineHost.ActiveComponents<Rigidbody>();
 
-            foreach (Rigidbody b in bodies) { b.st.colliders.Clear(); b.st.wheels.Clear(); }
+            foreach (Rigidbody b in bodies) { b.st.colliders.Clear(); b.st.wheels.Clear(); b.st.held = false; }
+            List<Joint> joints = EngineHost.ActiveComponents<Joint>();
+            foreach (Joint j in joints) { Rigidbody jb = j.GetComponent<Rigidbody>(); if (jb != null) jb.st.held = true; }
             foreach (Collider c in cols)
             {
                 Rigidbody b = c.attachedRigidbody;
@@ -188,7 +190,6 @@ namespace UnityEngine
                 else if (c.m_body != null && Live(c) && !c.isTrigger) { Ensure(c); c.m_body.st.colliders.Add(c); }
             }
 
-            PROF[0] += sw.ElapsedTicks; sw.Restart();
             // 1. forces
             foreach (Rigidbody b in bodies)
             {
@@ -216,7 +217,6 @@ namespace UnityEngine
             foreach (Rigidbody b in bodies)
                 if (!b.isKinematic && b.st.wheels.Count > 0) WheelCollider.Simulate(b, dt);
 
-            PROF[1] += sw.ElapsedTicks; sw.Restart();
             // 2. integrate
             foreach (Rigidbody b in bodies)
             {
@@ -233,7 +233,6 @@ namespace UnityEngine
             }
             s_stamp++;
 
-            PROF[2] += sw.ElapsedTicks; sw.Restart();
             // 3. contacts and triggers
             var moving = new List<Collider>();
             var still = new List<Collider>();
@@ -243,7 +242,6 @@ namespace UnityEngine
                 Ensure(c);
                 (c.m_body != null ? moving : still).Add(c);
             }
-            PROF[3] += sw.ElapsedTicks; sw.Restart();
             var pairs = new Dictionary<long, Pair>();
             var triggers = new Dictionary<long, Collider[]>();
             // Colliders without a body go in a grid of cells on x/z; very large ones are tested against everything.
@@ -261,7 +259,6 @@ namespace UnityEngine
                         l.Add(c);
                     }
             }
-            PROF[4] += sw.ElapsedTicks; sw.Restart();
             Vector3 margin = Vector3.one * 0.1f;
             for (int i = 0; i < moving.Count; i++)
             {
@@ -283,12 +280,10 @@ namespace UnityEngine
                             }
             }
 
-            PROF[5] += sw.ElapsedTicks; sw.Restart();
             // 4. joints, kinematic history, messages
-            foreach (Joint j in EngineHost.ActiveComponents<Joint>()) j.Solve();
+            foreach (Joint j in joints) j.Solve();
             foreach (Rigidbody b in bodies) { b.st.lastPos = b.transform.position; b.st.hasLast = true; }
 
-            PROF[6] += sw.ElapsedTicks; sw.Restart();
             var oldPairs = s_pairs; s_pairs = pairs;
             var oldTriggers = s_triggers; s_triggers = triggers;
             foreach (var kv in pairs) SendCollision(kv.Value, oldPairs.ContainsKey(kv.Key) ? "OnCollisionStay" : "OnCollisionEnter", false);
@@ -341,12 +336,8 @@ namespace UnityEngine
                 return;
             }
             if ((!dynA && !dynB) || meshes) return;
-            var sw2 = System.Diagnostics.Stopwatch.StartNew();
-            bool gg = Generate(s, e, list, true);
-            PROF[8] += sw2.ElapsedTicks; sw2.Restart();
-            if (!gg) return;
+            if (!Generate(s, e, list, true)) return;
             Resolve(s, e, list, pairs);
-            PROF[9] += sw2.ElapsedTicks; PROF[7]++; PROF[6] += list.Count;
         }
 
         // Bodies joined by a joint do not collide with each other (Unity's default).
@@ -367,6 +358,13 @@ namespace UnityEngine
             Vector3 pos = moved ? st.position : Vector3.zero;
             Quaternion back = moved ? sb.st.prevRot * Quaternion.Inverse(st.rotation) : Quaternion.identity;
             var mesh = e as MeshCollider;
+            if (mesh != null)
+            {
+                Vector3 min = s.m_min, max = s.m_max;
+                if (moved) { Vector3 b = sb.st.prevPos - pos; min = Vector3.Min(min, min + b); max = Vector3.Max(max, max + b); }
+                mesh.Near(min - Vector3.one * 0.1f, max + Vector3.one * 0.1f, s_near);
+                if (s_near.Count == 0) return false;
+            }
             foreach (Sph sp in s_tmp)
             {
                 Vector3 c = sp.c, pc = moved ? sb.st.prevPos + back * (c - pos) : c;
@@ -375,7 +373,7 @@ namespace UnityEngine
                 float depth;
                 if (mesh != null)
                 {
-                    if (!mesh.SphereContact(c, pc, r, out p, out n, out depth)) continue;
+                    if (!mesh.SphereContact(c, pc, r, s_near, out p, out n, out depth)) continue;
                 }
                 else
                 {
@@ -409,9 +407,9 @@ namespace UnityEngine
 
             public BodyView(Rigidbody body)
             {
-                b = body; dyn = body != null && !body.isKinematic; rot = dyn && !body.freezeRotation;
+                b = body; dyn = Solved(body); rot = dyn && !body.freezeRotation;
                 im = dyn ? 1f / body.mass : 0f;
-                com = dyn ? body.worldCenterOfMass : Vector3.zero;
+                com = body != null ? body.worldCenterOfMass : Vector3.zero;
                 ii = dyn ? body.st.invInertia : Vector3.zero;
                 q = dyn ? body.transform.rotation : Quaternion.identity;
                 qi = Quaternion.Inverse(q);
@@ -422,7 +420,7 @@ namespace UnityEngine
                 Vector3 l = qi * v;
                 return q * new Vector3(l.x * ii.x, l.y * ii.y, l.z * ii.z);
             }
-            public Vector3 Vel(Vector3 p) => b == null ? Vector3.zero : !dyn ? b.st.kinVel : b.m_velocity + Vector3.Cross(b.m_angularVelocity, p - com);
+            public Vector3 Vel(Vector3 p) => b == null ? Vector3.zero : b.isKinematic ? b.st.kinVel : b.m_velocity + Vector3.Cross(b.m_angularVelocity, p - com);
             public float InvAt(Vector3 p, Vector3 d)
             {
                 if (!dyn) return 0f;
@@ -440,7 +438,7 @@ namespace UnityEngine
         static void Resolve(Collider s, Collider e, List<Contact> list, Dictionary<long, Pair> pairs)
         {
             Rigidbody A = s.m_body, B = e.m_body;
-            float ia = A != null ? A.InvMass : 0f, ib = B != null ? B.InvMass : 0f;
+            float ia = Solved(A) ? A.InvMass : 0f, ib = Solved(B) ? B.InvMass : 0f;
             Vector3 va0 = A == null ? Vector3.zero : A.isKinematic ? A.st.kinVel : A.m_velocity;
             Vector3 vb0 = B == null ? Vector3.zero : B.isKinematic ? B.st.kinVel : B.m_velocity;
 
@@ -452,15 +450,15 @@ namespace UnityEngine
                     float rem = c.depth - Vector3.Dot(corr, c.n);
                     if (rem > 0f) corr += c.n * rem;
                 }
-            float wa = ia / (ia + ib);
-            if (A != null && ia > 0f) Move(A, corr * wa);
-            if (B != null && ib > 0f) Move(B, corr * (wa - 1f));
+            float wa = ia + ib > 0f ? ia / (ia + ib) : 0f;
+            if (ia > 0f) Move(A, corr * wa);
+            if (ib > 0f) Move(B, corr * (wa - 1f));
 
             // Remove approaching normal velocity, with friction (sequential impulses).
             var va = new BodyView(A);
             var vb = new BodyView(B);
             Vector3 impulse = Vector3.zero;
-            for (int it = 0; it < 8; it++)
+            for (int it = 0; it < (ia + ib > 0f ? 8 : 0); it++)
                 foreach (Contact c in list)
                 {
                     Vector3 vr = va.Vel(c.p) - vb.Vel(c.p);
@@ -498,6 +496,10 @@ namespace UnityEngine
                                       : new ContactPoint { m_Point = c.p, m_Normal = c.n, m_This = s, m_Other = e });
             pr.imp1 += flip ? -impulse : impulse;
         }
+
+        // Bodies whose contacts are solved: dynamic ones not held by a joint (a held body follows its joint and meets
+        // others as a moving wall; its contacts are still reported).
+        static bool Solved(Rigidbody b) => b != null && !b.isKinematic && !b.st.held;
 
         static void Move(Rigidbody b, Vector3 delta)
         {

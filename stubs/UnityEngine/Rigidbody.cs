@@ -27,7 +27,7 @@ namespace UnityEngine
         {
             public Vector3 prevPos, lastPos, kinVel;
             public Quaternion prevRot = Quaternion.identity;
-            public bool hasLast;
+            public bool hasLast, held;
             public Vector3 invInertia = new Vector3(1f, 1f, 1f);   // local principal axes
             public readonly List<Collider> colliders = new List<Collider>();
             public readonly List<WheelCollider> wheels = new List<WheelCollider>();

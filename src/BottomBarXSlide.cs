@@ -1122,9 +1122,9 @@ public class BottomBarXSlide : MonoBehaviour
                 UIButton blButInvis = butArray[i].transform.FindChild("InvisibleButton").GetComponent<UIButton>();
                 UIButton lockButtDollar = butArray[i].transform.FindChild("Dollar").GetComponent<UIButton>();
 
-                // The price is shown only for levels the context reports as unlockable, read from
-                // UpgradePrices[nCurrentIdx][i].
-                if (m_context.IsUpgradeUnlockable(m_context.selectedCar, nCurrentIdx, i + 1))
+                // The price is shown only for levels the context reports as unlockable and not
+                // bought yet, read from UpgradePrices[nCurrentIdx][i].
+                if (m_context.IsUpgradeUnlockable(m_context.selectedCar, nCurrentIdx, i + 1) && m_context.IsUpgradeUnlocked(m_context.selectedCar, nCurrentIdx, i + 1) == 0)
                 {
                     //If it can be unlocked, display the price
                     butArray[i].GetComponent<LockDollar>().m_spTextDollar.Text = "$" + AssetHolder.get().Car_Custom.carPrices[nCurrentCar].UpgradePrices[nCurrentIdx][i].ToString();

@@ -35,7 +35,9 @@ public class CZCamera : MonoBehaviour
     private MotionBlur blurPostProcess;
     private float m_fVibrationMagnitude;
     private float m_fBoostTimeAccum;
-    private NeverEndingPath m_PathAdapter = GameSingleton.Instance.pathAdapter;
+    // Read in Awake: a field initializer reached GameSingleton.Instance while the prefab was built
+    // with the assets, inside the singleton's own Awake.
+    private NeverEndingPath m_PathAdapter;
     private float m_fPrevTargetSpeed;
     private float m_fPrevAccelerationfactor;
     private bool m_bCutScenePlaying;
@@ -93,6 +95,7 @@ public class CZCamera : MonoBehaviour
     {
         this.camSmoothFollow = base.GetComponent<CamSmoothFollow>();
         this.blurPostProcess = base.GetComponent<MotionBlur>();
+        this.m_PathAdapter = GameSingleton.Instance.pathAdapter;
         GameContext context = GameSingleton.Instance.context;
         if (context.GetIsMicromachine())
         {

@@ -51,7 +51,15 @@ public class CarScroller : MonoBehaviour {
 		}
 		else
 		{
+			m_BottomBar.m_TextBar.SetText(lwLangManager.GetInstance().GetString("str_none"));
 			m_BottomBar.m_TextBar.SetVisible(false);
+			foreach (MeshRenderer meshRenderer in m_BottomBar.m_TextBar.transform.GetComponentsInChildren<MeshRenderer>())
+			{
+				if (meshRenderer.CompareTag("BarBottom"))
+				{
+					meshRenderer.enabled = true;
+				}
+			}
 			foreach (UIButton UiButton in m_DisabledBtnOnLock)
 			{
 				UiButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);

@@ -10,6 +10,7 @@ public class GameBuild : IGameBuild
 {
 	AssetHolder m_assetHolder;
 	GameConfig m_gameConfig;
+	GameObject m_hud;
 
 	public string[] Levels
 	{
@@ -25,6 +26,7 @@ public class GameBuild : IGameBuild
 		case "VideoPCTrailer": BootLevels.BuildTrailer(); break;
 		case "Loading": BootLevels.BuildLoading(); break;
 		case "menu": MenuLevel.Build(); break;
+		case "Race": RaceLevel.Build(); break;
 		}
 	}
 
@@ -40,6 +42,10 @@ public class GameBuild : IGameBuild
 			if(m_gameConfig == null)
 				m_gameConfig = GameData.CreateGameConfig();
 			return m_gameConfig;
+		case "GUI_Ingame/HUDAnuman":
+			if(m_hud == null)
+				m_hud = RacePrefabs.CreateHud();
+			return m_hud;
 		}
 		return null;
 	}

@@ -57,6 +57,7 @@ public static class GameData
 		assets.FreeRunConfigs = new RaceConfig[nTrackCount];
 		for(int nTrack = 0; nTrack < nTrackCount; ++nTrack)
 		{
+			assets.TrackConfigs[nTrack] = RacePrefabs.CreateTrack((TrackID)nTrack);
 			assets.FreeRunConfigs[nTrack] = CreateRace((TrackID)nTrack, AIDifficulty.Medium, 1);
 		}
 
@@ -74,6 +75,24 @@ public static class GameData
 			}
 			assets.CupConfigs[nCup] = cup;
 		}
+
+		assets.AI_Prefab = RacePrefabs.CreateAI();
+		assets.Camera_Prefab = RacePrefabs.CreateCamera();
+		assets.FinishLine_Prefab = RacePrefabs.CreateFinishLine();
+		assets.SkidmarksPrefab = RacePrefabs.CreateEmpty("Skidmarks");
+		assets.HardShadow_Prefab = RacePrefabs.CreateShadow("HardShadow");
+		assets.ProjShadow_Prefab = RacePrefabs.CreateShadow("ProjShadow");
+		assets.SoftShadow_Prefab = RacePrefabs.CreateShadow("SoftShadow");
+		assets.ExplosionPrefab = RacePrefabs.CreateEmpty("Explosion");
+		assets.SplinterPrefab = RacePrefabs.CreateEmpty("Splinter");
+		assets.DefaultRoad_Material = RacePrefabs.CreateMaterial("DefaultRoad");
+		assets.DefaultTunnel_Material = RacePrefabs.CreateMaterial("DefaultTunnel");
+		assets.ConcreteBorder_Material = RacePrefabs.CreateMaterial("ConcreteBorder");
+		assets.SlideWall_Material = RacePrefabs.CreateMaterial("SlideWall");
+		assets.InvisibleWall_Material = RacePrefabs.CreateMaterial("InvisibleWall");
+		assets.CarClipsArray_Prefab = new Clips[nCarCount];
+		for(int nCar = 0; nCar < nCarCount; ++nCar)
+			assets.CarClipsArray_Prefab[nCar] = RacePrefabs.CreateCarClips(nCar);
 
 		assets.SFXClips = new AudioClip[System.Enum.GetValues(typeof(SFX)).Length];
 		for(int i = 0; i < assets.SFXClips.Length; ++i)
@@ -131,9 +150,11 @@ public static class GameData
 			level.levelDownDeltaTime = 5;
 			config.AIBrainLevels[i] = level;
 		}
-		config.playerLayerMask = 1 << LayerMask.NameToLayer("Default");
-		config.trafficLayerMask = (1 << LayerMask.NameToLayer("Traffic")) | (1 << LayerMask.NameToLayer("CollidingTraffic"));
-		config.wallsLayerMask = 1 << LayerMask.NameToLayer("FairingWalls");
+		// The player's car is on "FairingWalls"; the road's walls and obstacles on "Default"; the AIs
+		// count as traffic for the player's crashes.
+		config.playerLayerMask = 1 << LayerMask.NameToLayer("FairingWalls");
+		config.trafficLayerMask = (1 << LayerMask.NameToLayer("Traffic")) | (1 << LayerMask.NameToLayer("CollidingTraffic")) | (1 << LayerMask.NameToLayer("AI"));
+		config.wallsLayerMask = 1 << LayerMask.NameToLayer("Default");
 		return config;
 	}
 

@@ -115,6 +115,10 @@ public static class MenuLevel
 		scroller.m_RightButton = FindButton(garage, "CarRight");
 		scroller.m_DisabledBtnOnLock = new UIButton[] { FindButton(garage, "Paintings"), FindButton(garage, "Stickers"), FindButton(garage, "Upgrades") };
 
+		// The bottom bar buys through the popup and shows the choice on the root menu's car.
+		rootMenu.m_BottomBar.m_BuyPopup = rootMenu.m_BuyPopup;
+		rootMenu.m_BottomBar.m_RootMenu = rootMenu;
+
 		Stats_Sliders stats = garage.gameObject.AddComponent<Stats_Sliders>();
 		stats.m_RootMenu = rootMenu;
 		stats.m_AccelerationSlider = AddSlider(garage.gameObject, "Acceleration");
@@ -192,6 +196,7 @@ public static class MenuLevel
 			xSlide.m_RaceButtonArray[i] = race;
 			topBar.m_RaceButtonArray[i] = button;
 			topBar.m_RaceLockArray[i] = AddSprite(button.gameObject, "Lock");
+			topBar.m_RaceLockArray[i].renderer.enabled = false;
 		}
 		return topBar;
 	}

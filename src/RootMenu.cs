@@ -116,6 +116,8 @@ public class RootMenu : MonoBehaviour
 				m_PlayerCars[i].SetActiveRecursively( false );
 			}
 		}
+		// The car in view shows its saved paint and sticker, as CarScroller does for the others.
+		m_PlayerCars[nCurrentCar].GetComponent<lwCar_Custom>().UpdateCustom();
 		
 		// The bumper's rest rotation and position are captured before Starter can move it
 		// offscreen; Update swings around the stored rotation and the intro slides back to the

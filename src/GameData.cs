@@ -120,7 +120,7 @@ public static class GameData
 		race.Star3Goals = new Goal[] { new Goal(RaceGoal.Ranking, 1) };
 		race.StarBountyArray = new int[] { 500, 1000, 2000 };
 		race.trafficFactor = 1.0f;
-		race.infringementThreshold = 3;
+		race.infringementThreshold = 500;
 		return race;
 	}
 

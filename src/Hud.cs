@@ -47,7 +47,7 @@ public class Hud : MonoBehaviour
 	// Optional full-screen sprite coloured by the fades.
 	public PackedSprite m_FadeSprite;
 
-	// End box parts; looked up in the children (active or not) when not set.
+	// End box parts, in the prefab.
 	public EndBoxRankText m_EndBoxRank;
 	public EndBoxTexts m_EndBoxTexts;
 
@@ -380,8 +380,7 @@ public class Hud : MonoBehaviour
 	/// <summary>
 	/// End of the race: the end box shows the ranks and times (EndBoxRankText), then the cash
 	/// lines and stars (EndBoxTexts); its buttons go back to the menu, show the rewards or
-	/// restart. Without an end box, a summary is written in the Message label and a click goes
-	/// back to the menu.
+	/// restart.
 	/// </summary>
 	public IEnumerator ShowEndingMessage(IList<int> ranking, float[] fArrivalTimes, CZCamera camera, GameObject playerObj,
 		bool isCareer, int nStarAlreadyWon, int nStarCount, int[] starBountyArray, int extraStarGain,
@@ -403,83 +402,22 @@ public class Hud : MonoBehaviour
 		int[] playerOrder = new int[nCarCount];
 		for (int nId = 0; nId < nCarCount; ++nId)
 		{
-			int nRank = ranking[nId];
-			if (nRank >= 1 && nRank <= nCarCount)
-			{
-				playerOrder[nRank - 1] = nId + 1;
-			}
+			playerOrder[ranking[nId] - 1] = nId + 1;
 		}
 
-		if (m_EndBoxRank == null)
-		{
-			EndBoxRankText[] found = GetComponentsInChildren<EndBoxRankText>(true);
-			m_EndBoxRank = (found.Length > 0) ? found[0] : null;
-		}
-		if (m_EndBoxTexts == null)
-		{
-			EndBoxTexts[] found = GetComponentsInChildren<EndBoxTexts>(true);
-			m_EndBoxTexts = (found.Length > 0) ? found[0] : null;
-		}
-
-		if (m_EndBoxRank != null || m_EndBoxTexts != null)
-		{
-			BindEndButtons();
-			if (m_EndBoxRank != null)
-			{
-				yield return StartCoroutine(m_EndBoxRank.ShowRanking(stats, isCareer, nStarAlreadyWon, nStarCount, extraStarGain,
-					rewardList, fArrivalTimes, nPlayerRank));
-			}
-			if (m_EndBoxTexts != null)
-			{
-				yield return StartCoroutine(m_EndBoxTexts.ShowRanking(stats, isCareer, nStarAlreadyWon, nStarCount, starBountyArray,
-					extraStarGain, rewardList, fArrivalTimes, playerOrder, nPlayerRank));
-			}
-		}
-		else
-		{
-			float fTime = (nPlayerRank >= 1 && nPlayerRank <= fArrivalTimes.Length) ? fArrivalTimes[nPlayerRank - 1] : 0f;
-			string sMessage = "RANK " + nPlayerRank + "/" + nCarCount + "  TIME " + FormatTime(fTime)
-				+ "  CASH $" + (stats.GetCashGain() + extraStarGain);
-			if (isCareer)
-			{
-				sMessage += "  STARS " + nStarCount;
-			}
-			m_MessageText.Text = sMessage + GetRewardLines() + "\nClick to continue";
-
-			yield return null;
-			while (!Input.GetMouseButtonDown(0))
-			{
-				yield return null;
-			}
-			LeaveRace("menu");
-		}
+		BindEndButtons();
+		yield return StartCoroutine(m_EndBoxRank.ShowRanking(stats, isCareer, nStarAlreadyWon, nStarCount, extraStarGain,
+			rewardList, fArrivalTimes, nPlayerRank));
+		yield return StartCoroutine(m_EndBoxTexts.ShowRanking(stats, isCareer, nStarAlreadyWon, nStarCount, starBountyArray,
+			extraStarGain, rewardList, fArrivalTimes, playerOrder, nPlayerRank));
 	}
 
 	private void BindEndButtons()
 	{
-		if (m_EndBoxTexts == null)
-		{
-			return;
-		}
-		if (m_EndBoxTexts.EndMenuButton != null)
-		{
-			m_EndBoxTexts.EndMenuButton.SetValueChangedDelegate(EndMenuClicked);
-		}
-		if (m_EndBoxTexts.RewardsButton != null)
-		{
-			m_EndBoxTexts.RewardsButton.SetValueChangedDelegate(RewardsClicked);
-		}
+		m_EndBoxTexts.EndMenuButton.SetValueChangedDelegate(EndMenuClicked);
+		m_EndBoxTexts.RewardsButton.SetValueChangedDelegate(RewardsClicked);
 		// The restart button sits in the NEXT title box (index 5).
-		Transform[] titleBoxes = m_EndBoxTexts.m_titleBoxArray;
-		if (titleBoxes != null && titleBoxes.Length > 5 && titleBoxes[5] != null)
-		{
-			Transform restart = titleBoxes[5].Find("RestartButtonEndMenu");
-			UIButton restartButton = (restart != null) ? restart.GetComponent<UIButton>() : null;
-			if (restartButton != null)
-			{
-				restartButton.SetValueChangedDelegate(RestartClicked);
-			}
-		}
+		m_EndBoxTexts.m_titleBoxArray[5].Find("RestartButtonEndMenu").GetComponent<UIButton>().SetValueChangedDelegate(RestartClicked);
 	}
 
 	private void EndMenuClicked(IUIObject obj)

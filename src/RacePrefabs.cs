@@ -284,14 +284,80 @@ public static class RacePrefabs
 	}
 
 	/// <summary>
-	/// The in-race HUD; it makes its labels itself.
+	/// The in-race HUD; it makes its labels itself. Beside them, the end box: the rank lines
+	/// (EndBoxRankText, active: it finds the panel in Awake) and the panel, inactive until the rank
+	/// lines are shown (EndBoxTexts on a GUI9Box frame): the cash lines in "Texts", the six title
+	/// boxes with the names, times and underlines of the four cars, the stars in the cup goals, and
+	/// the end menu, rewards and restart buttons in the last box.
 	/// </summary>
 	public static GameObject CreateHud()
 	{
 		using(EngineHost.PrefabScope())
 		{
 			GameObject hud = new GameObject("HUDAnuman");
-			hud.AddComponent<Hud>();
+			Hud hudScript = hud.AddComponent<Hud>();
+
+			// The player's rank line and the cash line being counted are coloured (the default
+			// colour is transparent).
+			EndBoxRankText rank = AddChild(hud, "EndBoxRank", Vector3.zero).AddComponent<EndBoxRankText>();
+			rank.m_PlayerRankColor = Color.yellow;
+			rank.m_RankArray = new SpriteText[4];
+			for(int i = 0; i < 4; ++i)
+				rank.m_RankArray[i] = AddChild(rank.gameObject, "Rank" + (i + 1), Vector3.zero).AddComponent<SpriteText>();
+
+			GameObject panel = AddChild(hud, "EndBoxPanel", Vector3.zero);
+			EndBoxTexts texts = panel.AddComponent<EndBoxTexts>();
+			GUI9Box box = panel.AddComponent<GUI9Box>();
+			box.m_nineparts = new PackedSprite[9];
+			for(int i = 0; i < 9; ++i)
+				box.m_nineparts[i] = AddChild(panel, "Part" + i, Vector3.zero).AddComponent<PackedSprite>();
+			texts.m_ResultColor = Color.yellow;
+
+			// The cash lines in EndBoxTexts' order, each a title and a sum; EndBoxRankText raises
+			// Total and Total_sum outside career.
+			string[] asLines = { "Drift", "Jump", "Smoke", "Stick", "Dodge", "Truck", "Subtotal", "Target", "Total" };
+			GameObject lines = AddChild(panel, "Texts", Vector3.zero);
+			texts.m_SumTitleArray = new SpriteText[asLines.Length];
+			texts.m_SumArray = new SpriteText[asLines.Length];
+			for(int i = 0; i < asLines.Length; ++i)
+			{
+				texts.m_SumTitleArray[i] = AddChild(lines, asLines[i], Vector3.zero).AddComponent<SpriteText>();
+				texts.m_SumArray[i] = AddChild(lines, asLines[i] + "_sum", Vector3.zero).AddComponent<SpriteText>();
+			}
+			texts.m_InfraTitle = AddChild(lines, "InfraTitle", Vector3.zero).AddComponent<SpriteText>();
+
+			string[] asBoxes = { "Congrats", "Ranking", "Infraction", "CupGoals", "TotalMoney", "Next" };
+			texts.m_goSinglePart = AddChild(panel, "SinglePart", Vector3.zero);
+			texts.m_titleBoxArray = new Transform[asBoxes.Length];
+			for(int i = 0; i < asBoxes.Length; ++i)
+				texts.m_titleBoxArray[i] = AddChild(i == 3 ? texts.m_goSinglePart : panel, asBoxes[i], Vector3.zero).transform;
+			texts.m_goCongratsBox = texts.m_titleBoxArray[0].gameObject;
+			texts.m_goRankingBox = texts.m_titleBoxArray[1].gameObject;
+			texts.m_goInfractionBox = texts.m_titleBoxArray[2].gameObject;
+			texts.m_goTotalMoneyBox = texts.m_titleBoxArray[4].gameObject;
+
+			texts.m_playerNameArray = new SpriteText[4];
+			texts.m_playerTimeArray = new SpriteText[4];
+			texts.m_underlinePlayerArray = new PackedSprite[4];
+			GameObject ranking = texts.m_goRankingBox;
+			for(int i = 0; i < 4; ++i)
+			{
+				texts.m_playerNameArray[i] = AddChild(ranking, "Name" + (i + 1), Vector3.zero).AddComponent<SpriteText>();
+				texts.m_playerTimeArray[i] = AddChild(ranking, "Time" + (i + 1), Vector3.zero).AddComponent<SpriteText>();
+				texts.m_underlinePlayerArray[i] = AddChild(ranking, "Underline" + (i + 1), Vector3.zero).AddComponent<PackedSprite>();
+			}
+			texts.m_Stars = new PackedSprite[3];
+			for(int i = 0; i < 3; ++i)
+				texts.m_Stars[i] = AddChild(texts.m_titleBoxArray[3].gameObject, "Star" + (i + 1), Vector3.zero).AddComponent<PackedSprite>();
+
+			GameObject next = texts.m_titleBoxArray[5].gameObject;
+			AddChild(next, "RestartButtonEndMenu", Vector3.zero).AddComponent<UIButton>();
+			texts.EndMenuButton = AddChild(next, "EndMenuButton", Vector3.zero).AddComponent<UIButton>();
+			texts.RewardsButton = AddChild(next, "RewardsButton", Vector3.zero).AddComponent<UIButton>();
+			panel.SetActiveRecursively(false);
+
+			hudScript.m_EndBoxRank = rank;
+			hudScript.m_EndBoxTexts = texts;
 			return hud;
 		}
 	}

@@ -37,19 +37,21 @@ public class RaceTests
 			Assert.Equal(GameState.Phase.EndOfRace, race.phase);
 			Assert.True(race.Arrived[0]);
 			int nRank = race.Ranking[0];
-			float fTime = race.timer.time;
+			float fTime = race.ArrivalRaceTime[nRank - 1];
 
-			// The summary waits for a click, which goes back to the menu.
-			for(int i = 0; i < 10 * 60 && !game.Texts().Any(t => t.Contains("Click to continue")); ++i)
+			// The end box shows the rank lines, then the end menu button goes back to the menu.
+			for(int i = 0; i < 10 * 60 && !UIInput.TakesInput(game.Find("EndMenuButton")); ++i)
 				game.Frames(1);
-			Assert.Contains(game.Texts(), t => t.StartsWith("RANK " + nRank + "/4"));
-			Input.SimulateMouseClick();
-			game.Frames(1);
+			string sRankLine = new string[] { "1st", "2nd", "3rd", "4th" }[nRank - 1]
+				+ string.Format("   {0:00}:{1:00}.{2:00}", (int)fTime / 60, (int)fTime % 60, (int)(fTime * 100f) % 100);
+			Assert.Contains(sRankLine, game.Texts());
+			game.Tap("EndMenuButton");
 			game.RunUntilLevel("menu");
 			game.Seconds(3);
+			Assert.True(UIInput.TakesInput(game.Find("Race0/InvisibleButton")));
 
 			SaveData save = SaveLoad.Load();
-			Assert.Equal(fTime, save.freeRun.FreeRunBestTime[0].fTime, 1);
+			Assert.Equal(fTime, save.freeRun.FreeRunBestTime[0].fTime);
 			Assert.Equal(nRank, save.freeRun.FreeRunBestRank[0].nRank);
 			Assert.True(save.playerData.Cash >= nCashBefore);
 			Assert.Empty(EngineHost.Exceptions);

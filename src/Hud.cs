@@ -125,7 +125,7 @@ public class Hud : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 3, 2, 1 are shown as numbers, 0 as "GO!", -1 clears the label.
+	/// 3, 2, 1 are shown as numbers, 0 as the start word, -1 clears the label.
 	/// </summary>
 	public void SetCountDown(int nCount)
 	{
@@ -135,7 +135,7 @@ public class Hud : MonoBehaviour
 		}
 		else if (nCount == 0)
 		{
-			m_CountDownText.Text = "GO!";
+			m_CountDownText.Text = GetText("str_hud_go");
 		}
 		else
 		{
@@ -183,7 +183,7 @@ public class Hud : MonoBehaviour
 			nRank = gameState.Ranking[0];
 		}
 
-		m_RankText.Text = "Pos " + nRank + "/" + nCarCount;
+		m_RankText.Text = GetText("str_hud_pos") + " " + nRank + "/" + nCarCount;
 		m_ProgressText.Text = Mathf.FloorToInt(Mathf.Clamp01(fPlayer) * 100f) + "%";
 	}
 
@@ -196,19 +196,19 @@ public class Hud : MonoBehaviour
 		bool bMph = GameSingleton.Instance.context.bShowMph;
 		int nSpeed = Mathf.FloorToInt(fSpeed * (bMph ? 2.23694f : 3.6f));
 		m_SpeedText.Text = nSpeed + (bMph ? " mph" : " km/h");
-		m_BoostText.Text = "Boost " + Mathf.FloorToInt(Mathf.Clamp01(fBoost) * 100f) + "% +" + nExtraBoostCount;
+		m_BoostText.Text = GetText("str_hud_boost") + " " + Mathf.FloorToInt(Mathf.Clamp01(fBoost) * 100f) + "% +" + nExtraBoostCount;
 	}
 
 	public void ShowGyro(bool bShow)
 	{
-		m_GyroText.Text = bShow ? "POLICE!" : "";
+		m_GyroText.Text = bShow ? GetText("str_hud_police") : "";
 	}
 
 	public void ShowGFX(GFX gfx)
 	{
 		m_bGFXShown = true;
 		m_CurrentGFX = gfx;
-		m_GFXText.Text = (gfx == GFX.CRASH) ? "CRASH!" : "WRONG WAY!";
+		m_GFXText.Text = GetText((gfx == GFX.CRASH) ? "str_hud_crash" : "str_hud_wrongway");
 	}
 
 	public void HideGFX()
@@ -261,22 +261,18 @@ public class Hud : MonoBehaviour
 		{
 			return;
 		}
-		m_RewardsText.Text = (nCash >= MINIMUM_CASH * 10 ? "HUGE " : "NICE ") + GetStatName(stat) + "!";
+		m_RewardsText.Text = GetText(nCash >= MINIMUM_CASH * 10 ? "str_hud_huge" : "str_hud_nice").Replace("%STAT%", GetStatName(stat));
 		m_fRewardsTextHideTime = Time.time + m_fFinalRewardDuration;
 	}
 
 	private static string GetStatName(Stats stat)
 	{
-		switch (stat)
-		{
-		case Stats.Drift:	return "DRIFT";
-		case Stats.Jump:	return "JUMP";
-		case Stats.Smoke:	return "SMOKE";
-		case Stats.Stick:	return "SLIPSTREAM";
-		case Stats.Dodge:	return "DODGE";
-		case Stats.Truck:	return "BONUS TRUCK";
-		default:			return stat.ToString().ToUpper();
-		}
+		return GetText("str_hud_" + stat.ToString().ToLower());
+	}
+
+	private static string GetText(string sId)
+	{
+		return lwLangManager.GetInstance().GetString(sId);
 	}
 
 	#endregion
@@ -329,7 +325,7 @@ public class Hud : MonoBehaviour
 	public void Pause()
 	{
 		GameSingleton.Instance.context.TogglePause(true);
-		m_PauseText.Text = "PAUSE";
+		m_PauseText.Text = GetText("str_hud_pause");
 	}
 
 	public void Resume()
@@ -435,7 +431,7 @@ public class Hud : MonoBehaviour
 	/// </summary>
 	private void RewardsClicked(IUIObject obj)
 	{
-		m_MessageText.Text = "REWARDS" + GetRewardLines();
+		m_MessageText.Text = GetText("str_hud_rewards") + GetRewardLines();
 		m_EndBoxTexts.RewardsButton.gameObject.SetActiveRecursively(false);
 		m_EndBoxTexts.EndMenuButton.gameObject.SetActiveRecursively(true);
 	}

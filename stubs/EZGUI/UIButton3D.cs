@@ -14,16 +14,6 @@ public class UIButton3D : MonoBehaviour, IUIObject, IEZInput
 
     public CONTROL_STATE controlState { get { return m_state; } }
 
-    public void SetControlState(CONTROL_STATE s)
-    {
-        m_state = s;
-    }
-
-    public void SetValueChangedDelegate(EZValueChangedDelegate del)
-    {
-        m_changeDelegate = del;
-    }
-
     bool IEZInput.TakesInput
     {
         get { return m_state != CONTROL_STATE.DISABLED && EZCommon.Reachable(this); }

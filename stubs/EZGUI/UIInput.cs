@@ -56,9 +56,6 @@ public static class UIInput
         Start(new Gesture { kind = Kind.Release });
     }
 
-    // True while gestures are waiting or running.
-    public static bool Busy { get { return s_current != null || s_queue.Count > 0; } }
-
     static bool Add(Kind kind, GameObject go, float value)
     {
         IEZInput target = FindControl(go) as IEZInput;

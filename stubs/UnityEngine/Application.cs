@@ -5,15 +5,12 @@ namespace UnityEngine
 {
     public static class Application
     {
-        internal static int m_loadedLevel;
         internal static string m_loadedLevelName = "";
         internal static bool m_isLoadingLevel;
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static string persistentDataPath => EngineHost.s_dataPath;
-        public static string dataPath => EngineHost.s_dataPath;
-        public static int loadedLevel => m_loadedLevel;
         public static string loadedLevelName => m_loadedLevelName;
         public static bool isLoadingLevel => m_isLoadingLevel;
 
@@ -54,6 +51,6 @@ namespace UnityEngine
 
         public static void Quit() => EngineHost.Quit();
 
-        internal static void Reset() { m_loadedLevel = 0; m_loadedLevelName = ""; m_isLoadingLevel = false; }
+        internal static void Reset() { m_loadedLevelName = ""; m_isLoadingLevel = false; }
     }
 }

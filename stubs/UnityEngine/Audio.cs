@@ -31,6 +31,5 @@ namespace UnityEngine
         public void Play() { m_Playing = clip != null; m_Start = Time.realtimeSinceStartup; }
         public void Stop() => m_Playing = false;
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

@@ -2,7 +2,7 @@
 // Plain holders of their values: nothing is rendered.
 namespace UnityEngine
 {
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4 }
+    public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
 
     public static class Screen
     {
@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float orthographicSize = 5f;
-        public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public int cullingMask = -1;
 

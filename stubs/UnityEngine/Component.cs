@@ -18,22 +18,13 @@ namespace UnityEngine
         public Rigidbody rigidbody => m_gameObject.rigidbody;
         public Collider collider => m_gameObject.collider;
         public Camera camera => m_gameObject.camera;
-        public Light light => m_gameObject.light;
-        public AudioSource audio => m_gameObject.audio;
 
         public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(string type) => m_gameObject.GetComponent(type);
-        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public Component GetComponentInChildren(Type type) => m_gameObject.GetComponentInChildren(type);
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentsInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>(false);
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => m_gameObject.SendMessage(methodName, null, options);
 
         // Hooks for engine-side components (not MonoBehaviours): called when Awake would be, and when destroyed.
         internal virtual void EngineAwake() { }

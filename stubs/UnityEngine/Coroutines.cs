@@ -34,7 +34,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_done;
-        public bool isDone => m_done;
-        public float progress => m_done ? 1f : 0f;
     }
 }

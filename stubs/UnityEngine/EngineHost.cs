@@ -410,8 +410,6 @@ namespace UnityEngine
             => s_invokes.Add(new InvokeEntry { mb = mb, name = name, time = Time.m_time + time, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour mb, string name)
             => s_invokes.RemoveAll(e => e.mb == (object)mb && (name == null || e.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-            => s_invokes.Exists(e => e.mb == (object)mb && e.name == name);
 
         static void RunInvokes()
         {
@@ -507,7 +505,6 @@ namespace UnityEngine
             Compact();
 
             string name = s_build.Levels[index];
-            Application.m_loadedLevel = index;
             Application.m_loadedLevelName = name;
             Time.m_levelLoadTime = Time.m_time;
 

@@ -15,8 +15,6 @@ namespace UnityEngine
         internal static void EndFrame() => s_Pressed.Clear();
 
         internal static bool Pressed(string text) => text != null && s_Pressed.Contains(text);
-
-        public static bool Button(Rect position, string text) => Pressed(text);
     }
 
     public sealed class GUILayout

@@ -32,7 +32,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
         public string tag { get => m_tag; set => m_tag = value; }
         public bool CompareTag(string t) => m_tag == t;
 
@@ -80,12 +79,6 @@ namespace UnityEngine
             foreach (var c in m_components) if (Live(c) && c.GetType().Name == type) return c;
             return null;
         }
-        public Component[] GetComponents(Type type)
-        {
-            var l = new List<Component>();
-            foreach (var c in m_components) if (Live(c) && type.IsInstanceOfType(c)) l.Add(c);
-            return l.ToArray();
-        }
         public T[] GetComponents<T>()
         {
             var l = new List<T>();
@@ -112,12 +105,6 @@ namespace UnityEngine
             foreach (var c in m_components) if (Live(c) && type.IsInstanceOfType(c)) list.Add((T)(object)c);
             foreach (var ch in transform.m_children) ch.gameObject.CollectInChildren(type, includeInactive, list);
         }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var l = new List<Component>();
-            CollectInChildren(type, includeInactive, l);
-            return l.ToArray();
-        }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var l = new List<T>();
@@ -136,15 +123,12 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         // ---- shortcuts ----
         public Renderer renderer => GetComponent<Renderer>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public Collider collider => GetComponent<Collider>();
         public Camera camera => GetComponent<Camera>();
-        public Light light => GetComponent<Light>();
-        public AudioSource audio => GetComponent<AudioSource>();
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

@@ -7,10 +7,10 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_pendingKeys = new HashSet<KeyCode>(), s_keys = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
-        static readonly HashSet<string> s_pendingButtons = new HashSet<string>(), s_buttons = new HashSet<string>(), s_buttonsUp = new HashSet<string>();
+        static readonly HashSet<KeyCode> s_pendingKeys = new HashSet<KeyCode>(), s_keys = new HashSet<KeyCode>();
+        static readonly HashSet<string> s_pendingButtons = new HashSet<string>(), s_buttons = new HashSet<string>();
         static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
-        static bool s_pendingClick, s_click, s_clickUp;
+        static bool s_pendingClick, s_click;
         static Vector3 s_mouse;
 
         // ---- host side ----
@@ -18,32 +18,25 @@ namespace UnityEngine
         public static void SimulateButton(string buttonName) => s_pendingButtons.Add(buttonName);
         public static void SimulateMouseClick() => s_pendingClick = true;
         public static void SetAxis(string axisName, float value) => s_axes[axisName] = value;
-        public static void SetMousePosition(Vector3 position) => s_mouse = position;
 
         internal static void BeginFrame()
         {
-            s_keysUp.Clear(); s_keysUp.UnionWith(s_keys); s_keys.Clear(); s_keys.UnionWith(s_pendingKeys); s_pendingKeys.Clear();
-            s_buttonsUp.Clear(); s_buttonsUp.UnionWith(s_buttons); s_buttons.Clear(); s_buttons.UnionWith(s_pendingButtons); s_pendingButtons.Clear();
-            s_clickUp = s_click; s_click = s_pendingClick; s_pendingClick = false;
+            s_keys.Clear(); s_keys.UnionWith(s_pendingKeys); s_pendingKeys.Clear();
+            s_buttons.Clear(); s_buttons.UnionWith(s_pendingButtons); s_pendingButtons.Clear();
+            s_click = s_pendingClick; s_pendingClick = false;
         }
         internal static void Reset()
         {
-            s_pendingKeys.Clear(); s_keys.Clear(); s_keysUp.Clear(); s_pendingButtons.Clear(); s_buttons.Clear(); s_buttonsUp.Clear();
-            s_axes.Clear(); s_pendingClick = s_click = s_clickUp = false; s_mouse = Vector3.zero;
+            s_pendingKeys.Clear(); s_keys.Clear(); s_pendingButtons.Clear(); s_buttons.Clear();
+            s_axes.Clear(); s_pendingClick = s_click = false; s_mouse = Vector3.zero;
         }
 
         // ---- game side ----
         public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => s_buttons.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => s_buttons.Contains(buttonName);
-        public static bool GetButtonUp(string buttonName) => s_buttonsUp.Contains(buttonName);
         public static bool GetKey(KeyCode key) => s_keys.Contains(key) || (key == KeyCode.Mouse0 && s_click);
         public static bool GetKeyDown(KeyCode key) => GetKey(key);
-        public static bool GetKeyUp(KeyCode key) => s_keysUp.Contains(key) || (key == KeyCode.Mouse0 && s_clickUp);
-        public static bool GetMouseButton(int button) => button == 0 && s_click;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_click;
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_clickUp;
         public static bool anyKey => s_keys.Count > 0 || s_buttons.Count > 0 || s_click;
         public static bool anyKeyDown => anyKey;
         public static Vector3 mousePosition => s_mouse;

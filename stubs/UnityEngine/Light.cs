@@ -2,7 +2,7 @@
 // LightmapSettings and StaticBatchingUtility (UnityEngine), written for this game's scripts. Plain state only.
 namespace UnityEngine
 {
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+    public enum LightShadows { None = 0, Soft = 2 }
 
     public class Light : Behaviour
     {
@@ -10,7 +10,7 @@ namespace UnityEngine
         public float shadowStrength = 1f;
     }
 
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+    public enum FogMode { ExponentialSquared = 3 }
 
     public static class RenderSettings
     {

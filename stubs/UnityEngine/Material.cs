@@ -9,7 +9,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
 
         public static int globalMaximumLOD { get; set; } = int.MaxValue;
-        public int maximumLOD { get; set; } = int.MaxValue;
 
         // Every name finds a shader; the same name gives the same object.
         public static Shader Find(string name)
@@ -59,8 +58,6 @@ namespace UnityEngine
 
         public Color GetColor(string propertyName) => m_Colors.TryGetValue(propertyName, out Color c) ? c : (propertyName == "_Color" ? Color.white : Color.clear);
         public void SetColor(string propertyName, Color color) => m_Colors[propertyName] = color;
-        public float GetFloat(string propertyName) => m_Floats.TryGetValue(propertyName, out float f) ? f : 0f;
-        public void SetFloat(string propertyName, float value) => m_Floats[propertyName] = value;
         public Texture GetTexture(string propertyName) => m_Textures.TryGetValue(propertyName, out Texture t) ? t : null;
         public void SetTexture(string propertyName, Texture texture) => m_Textures[propertyName] = texture;
 

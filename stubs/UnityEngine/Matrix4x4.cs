@@ -40,9 +40,6 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 zero => new Matrix4x4();
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 r = q * new Vector3(s.x, 0f, 0f), u = q * new Vector3(0f, s.y, 0f), f = q * new Vector3(0f, 0f, s.z);
@@ -68,16 +65,6 @@ namespace UnityEngine
             return r;
         }
 
-        public Vector3 MultiplyPoint(Vector3 v)
-        {
-            float x = m00 * v.x + m01 * v.y + m02 * v.z + m03;
-            float y = m10 * v.x + m11 * v.y + m12 * v.z + m13;
-            float z = m20 * v.x + m21 * v.y + m22 * v.z + m23;
-            float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 v) => new Vector3(
             m00 * v.x + m01 * v.y + m02 * v.z + m03,
             m10 * v.x + m11 * v.y + m12 * v.z + m13,
@@ -87,37 +74,5 @@ namespace UnityEngine
             m00 * v.x + m01 * v.y + m02 * v.z,
             m10 * v.x + m11 * v.y + m12 * v.z,
             m20 * v.x + m21 * v.y + m22 * v.z);
-
-        // General inverse by Gauss-Jordan elimination; zero matrix when singular.
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                double[,] a = new double[4, 8];
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++) a[i, j] = this[i, j];
-                    a[i, 4 + i] = 1.0;
-                }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                    if (Math.Abs(a[p, c]) < 1e-12) return zero;
-                    if (p != c) for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
-                    double d = a[c, c];
-                    for (int j = 0; j < 8; j++) a[c, j] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c || a[r, c] == 0.0) continue;
-                        double f = a[r, c];
-                        for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
-                    }
-                }
-                Matrix4x4 m = new Matrix4x4();
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = (float)a[i, 4 + j];
-                return m;
-            }
-        }
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4 }
+    public enum PrimitiveType { Plane = 4 }
 
     public struct CombineInstance
     {
@@ -93,8 +93,6 @@ namespace UnityEngine
             m_Normals = n;
         }
 
-        public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) => CombineMeshes(combine, mergeSubMeshes, true);
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             var verts = new List<Vector3>(); var norms = new List<Vector3>(); var tans = new List<Vector4>();
@@ -155,7 +153,7 @@ namespace UnityEngine
             return m;
         }
 
-        // A tiny placeholder mesh for GameObject.CreatePrimitive: a 10x10 quad facing up for Plane, a unit box otherwise.
+        // A tiny placeholder mesh for GameObject.CreatePrimitive: a 10x10 quad facing up for Plane.
         internal static Mesh Primitive(PrimitiveType type)
         {
             Mesh m = new Mesh { name = type.ToString() };
@@ -164,13 +162,6 @@ namespace UnityEngine
                 m.vertices = new[] { new Vector3(-5f, 0f, -5f), new Vector3(5f, 0f, -5f), new Vector3(-5f, 0f, 5f), new Vector3(5f, 0f, 5f) };
                 m.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
                 m.triangles = new[] { 0, 2, 1, 2, 3, 1 };
-            }
-            else
-            {
-                var v = new Vector3[8];
-                for (int i = 0; i < 8; i++) v[i] = new Vector3((i & 1) != 0 ? 0.5f : -0.5f, (i & 2) != 0 ? 0.5f : -0.5f, (i & 4) != 0 ? 0.5f : -0.5f);
-                m.vertices = v;
-                m.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
             }
             m.RecalculateNormals();
             return m;

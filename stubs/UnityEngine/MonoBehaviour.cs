@@ -13,9 +13,5 @@ namespace UnityEngine
         public void StopAllCoroutines() => EngineHost.StopCoroutines(this, null);
 
         public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
     }
 }

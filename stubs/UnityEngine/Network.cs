@@ -15,19 +15,12 @@ namespace UnityEngine
     {
         readonly int m_id;
         internal NetworkViewID(int id) { m_id = id; }
-        public static NetworkViewID unassigned => default;
-        public static bool operator ==(NetworkViewID a, NetworkViewID b) => a.m_id == b.m_id;
-        public static bool operator !=(NetworkViewID a, NetworkViewID b) => a.m_id != b.m_id;
-        public override bool Equals(object o) => o is NetworkViewID v && v.m_id == m_id;
-        public override int GetHashCode() => m_id;
         public override string ToString() => "ViewID " + m_id;
     }
 
     public struct NetworkPlayer
     {
-        internal int m_index;
-        public override string ToString() => m_index.ToString();
     }
 
-    public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
+    public enum NetworkDisconnection { }
 }

@@ -22,16 +22,6 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider => m_Collider;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
-        public Transform transform
-        {
-            get
-            {
-                if (m_Collider == null) return null;
-                Rigidbody rb = m_Collider.attachedRigidbody;
-                return rb != null ? rb.transform : m_Collider.transform;
-            }
-        }
     }
 
     public struct ContactPoint
@@ -40,8 +30,6 @@ namespace UnityEngine
         internal Collider m_This, m_Other;
         public Vector3 point => m_Point;
         public Vector3 normal => m_Normal;   // points toward the receiving object
-        public Collider thisCollider => m_This;
-        public Collider otherCollider => m_Other;
     }
 
     public class Collision
@@ -53,7 +41,6 @@ namespace UnityEngine
 
         public Vector3 relativeVelocity => m_Relative;   // the other object's velocity minus this one's, before the hit
         public Rigidbody rigidbody => m_Body;
-        public Collider collider => m_Collider;
         public Transform transform => m_Body != null ? m_Body.transform : m_Collider != null ? m_Collider.transform : null;
         public GameObject gameObject => m_Body != null ? m_Body.gameObject : m_Collider != null ? m_Collider.gameObject : null;
         public ContactPoint[] contacts => m_Contacts;
@@ -66,7 +53,6 @@ namespace UnityEngine
         const float Friction = 0.4f, MaxAngularSpeed = 7f;
 
         static Vector3 s_gravity = new Vector3(0f, -9.81f, 0f);
-        public static Vector3 gravity { get => s_gravity; set => s_gravity = value; }
 
         static readonly bool[] s_ignoreLayers = new bool[32 * 32];
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
@@ -83,8 +69,6 @@ namespace UnityEngine
         }
 
         // ================= queries =================
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultLayers) =>
-            Query(origin, direction, 0f, distance, layerMask, out _);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultLayers) =>
             Query(origin, direction, 0f, distance, layerMask, out hitInfo);
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultLayers) =>
@@ -154,10 +138,10 @@ namespace UnityEngine
         }
 
         // ================= simulation =================
-        sealed class Contact { public Vector3 p, n; public float depth, jn, jt; public Collider s, e; }
+        sealed class Contact { public Vector3 p, n; public float depth, jn, jt; }
         sealed class Pair
         {
-            public Object e1, e2;                 // body or collider on each side
+            public Object e1;                     // body or collider on side 1
             public Rigidbody b1, b2;
             public Collider c1, c2;
             public readonly List<ContactPoint> contacts1 = new List<ContactPoint>();   // as seen from side 1
@@ -391,7 +375,7 @@ namespace UnityEngine
                     }
                 }
                 if (depth <= 0f) continue;
-                list.Add(new Contact { p = p, n = n, depth = depth, s = s, e = e });
+                list.Add(new Contact { p = p, n = n, depth = depth });
             }
             return list.Count > 0;
         }
@@ -487,7 +471,7 @@ namespace UnityEngine
             long key = Key(es, ee);
             if (!pairs.TryGetValue(key, out Pair pr))
             {
-                pr = new Pair { e1 = es, e2 = ee, b1 = A, b2 = B, c1 = s, c2 = e, rel1 = vb0 - va0 };
+                pr = new Pair { e1 = es, b1 = A, b2 = B, c1 = s, c2 = e, rel1 = vb0 - va0 };
                 pairs[key] = pr;
             }
             bool flip = !ReferenceEquals(pr.e1, es);

@@ -23,26 +23,6 @@ namespace UnityEngine
         // max excluded; min when the range is empty.
         public static int Range(int min, int max) => max <= min ? min : s_Rng.Next(min, max);
 
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(r * Mathf.Cos(t), r * Mathf.Sin(t), z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
-                return new Vector2(r * Mathf.Cos(t), r * Mathf.Sin(t));
-            }
-        }
-
         // Uniformly distributed rotation.
         public static Quaternion rotation
         {

@@ -31,7 +31,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object[] FindObjectsOfTypeAll(Type type) => EngineHost.ToArray(type, EngineHost.FindAll(type, true, false));
 
@@ -43,7 +42,6 @@ namespace UnityEngine
         readonly byte[] m_bytes;
         public TextAsset() { m_bytes = new byte[0]; }
         internal TextAsset(byte[] bytes) { m_bytes = bytes; }
-        public byte[] bytes => m_bytes;
         public string text
         {
             get

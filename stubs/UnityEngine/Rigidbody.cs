@@ -51,9 +51,7 @@ namespace UnityEngine
                 default: m_dv += force; break;
             }
         }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
-        public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddRelativeForce(new Vector3(x, y, z), mode);
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -65,7 +63,6 @@ namespace UnityEngine
                 default: m_dw += torque; break;
             }
         }
-        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(torque), mode);
         public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddRelativeTorque(new Vector3(x, y, z), mode);
 
@@ -78,7 +75,6 @@ namespace UnityEngine
         public Vector3 GetPointVelocity(Vector3 worldPoint) => m_velocity + Vector3.Cross(m_angularVelocity, worldPoint - worldCenterOfMass);
 
         // ---- used by Physics.Step ----
-        internal bool Dynamic => !isKinematic;
 
         // Velocity of a point as the solver sees it: kinematic bodies move with the velocity measured from their motion.
         internal Vector3 SolverPointVelocity(Vector3 p) => isKinematic ? st.kinVel : GetPointVelocity(p);

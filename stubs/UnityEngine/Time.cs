@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float timeScale { get => s_timeScale; set => s_timeScale = value < 0f ? 0f : value; }
         public static float realtimeSinceStartup => m_frameCount / 60f;
         public static float timeSinceLevelLoad => (float)((m_inFixed ? m_fixedTime : m_time) - m_levelLoadTime);
-        public static int frameCount => m_frameCount;
 
         internal static void Reset()
         {

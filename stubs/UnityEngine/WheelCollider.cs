@@ -4,13 +4,12 @@
 // - a ray from TransformPoint(center) down the wheel's -up, length suspensionDistance + radius, finds the ground
 //   (triggers, wheels and the body's own colliders are skipped; layers follow the collision matrix);
 // - suspension: spring * compression + damper * compression speed (compression 0..suspensionDistance; a stiff stop
-//   beyond it), pushed along the wheel's up at the contact point; targetPosition is not used;
+//   beyond it), pushed along the wheel's up at the contact point;
 // - drive: motorTorque / radius along the wheel's forward (turned by steerAngle about its up), limited to
 //   1.5 * load * forwardFriction.stiffness; brake: up to brakeTorque / radius against the rolling speed, never
 //   reversing it;
 // - side grip: each step removes the fraction sidewaysFriction.stiffness (0..1) of the contact's sideways speed,
 //   limited to 1.5 * load * sidewaysFriction.stiffness. Drive and grip act at the height of the body's centre of mass.
-// The extremum/asymptote values of the friction curves are kept but not used.
 using System;
 
 namespace UnityEngine
@@ -19,15 +18,10 @@ namespace UnityEngine
     {
         public float spring;
         public float damper;
-        public float targetPosition;
     }
 
     public struct WheelFrictionCurve
     {
-        public float extremumSlip;
-        public float extremumValue;
-        public float asymptoteSlip;
-        public float asymptoteValue;
         public float stiffness;
     }
 
@@ -39,8 +33,6 @@ namespace UnityEngine
         public Vector3 forwardDir;
         public Vector3 sidewaysDir;
         public float force;
-        public float forwardSlip;
-        public float sidewaysSlip;
     }
 
     public class WheelCollider : Collider
@@ -48,20 +40,16 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         public float suspensionDistance = 0.3f;
-        public JointSpring suspensionSpring = new JointSpring { spring = 5500f, damper = 1000f, targetPosition = 0f };
-        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
-        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
-        public float mass = 1f;
+        public JointSpring suspensionSpring = new JointSpring { spring = 5500f, damper = 1000f };
+        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1f };
+        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { stiffness = 1f };
         public float motorTorque;
         public float brakeTorque;
         public float steerAngle;
 
         internal bool m_grounded;
         internal WheelHit m_hit;
-        internal float m_rpm, m_hitDistance;
-
-        public bool isGrounded => m_grounded;
-        public float rpm => m_rpm;
+        internal float m_hitDistance;
 
         public bool GetGroundHit(out WheelHit hit)
         {
@@ -117,7 +105,6 @@ namespace UnityEngine
                 w.m_hit.force = load;
                 w.m_hit.forwardDir = fwd;
                 w.m_hit.sidewaysDir = side;
-                w.m_hit.forwardSlip = cap > 0f ? drive / cap : 0f;
             }
 
             // Brake and side grip, one wheel after the other on the updated velocities.
@@ -136,7 +123,6 @@ namespace UnityEngine
                     float j = Mathf.Clamp(-vf / body.InvMassAt(tp, fwd), -jmax, jmax);
                     body.ApplyImpulse(fwd * j, tp);
                     vrel = body.GetPointVelocity(tp) - GroundVelocity(w.m_hit.collider, w.m_hit.point);
-                    vf = Vector3.Dot(vrel, fwd);
                 }
 
                 float vs = Vector3.Dot(vrel, side);
@@ -144,9 +130,6 @@ namespace UnityEngine
                 float smax = Grip * load * k * dt;
                 float js = Mathf.Clamp(-vs * Math.Min(k, 1f) / body.InvMassAt(tp, side), -smax, smax);
                 body.ApplyImpulse(side * js, tp);
-
-                w.m_hit.sidewaysSlip = vs;
-                w.m_rpm = w.radius > 0f ? vf / (2f * Mathf.PI * w.radius) * 60f : 0f;
             }
         }
 

@@ -27,6 +27,5 @@ namespace UnitySteer.Helpers
 		// True when point is outside the surface; then onSurface is the nearest point on its edge
 		// and normal points back inside.
 		bool AnalyzePoint(Vector3 point, ref Vector3 onSurface, ref Vector3 normal);
-		void MapPointToSurface(Vector3 point, ref Vector3 onSurface, ref Vector3 normal);
 	}
 }

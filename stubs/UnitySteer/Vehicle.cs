@@ -62,12 +62,6 @@ public abstract class Vehicle : MonoBehaviour, IVehicle
 		get { return Vector3.Scale(_center, Scale); }
 	}
 
-	public float Length
-	{
-		get { return _length; }
-		set { _length = value; }
-	}
-
 	public float ScaledLength
 	{
 		get { return _length * Scale.z; }

@@ -11,6 +11,7 @@ public class GameBuild : IGameBuild
 	AssetHolder m_assetHolder;
 	GameConfig m_gameConfig;
 	GameObject m_hud;
+	GameObject m_network;
 
 	public string[] Levels
 	{
@@ -46,6 +47,10 @@ public class GameBuild : IGameBuild
 			if(m_hud == null)
 				m_hud = RacePrefabs.CreateHud();
 			return m_hud;
+		case "Network/UDPNetwork":
+			if(m_network == null)
+				m_network = NetworkPrefabs.CreateUDPNetwork();
+			return m_network;
 		}
 		return null;
 	}

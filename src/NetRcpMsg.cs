@@ -1,11 +1,13 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
 /// The race messages between players, sent through the UDPConnection on the same object as text
 /// lines ("CAR id car color sticker turbo spoiler bull rims", "READY id", "VEHICLE id view",
-/// "FINISH id", "END order#time#..."). Received messages fill GameContext.others and tell the
-/// GameState who finished.
+/// "POS id z x y z qx qy qz qw", "FINISH id", "END order#time#..."). Received messages fill
+/// GameContext.others, give a ghost car its NetworkCar (VEHICLE) and then its progress and place
+/// (POS), and tell the GameState who finished.
 /// Players have ids 0 (host) to n-1; the other players sit in GameContext.others in id order,
 /// so a race slot is 0 for the local player and 1 + the others index for the rest.
 /// </summary>
@@ -30,6 +32,26 @@ public class NetRcpMsg : MonoBehaviour
 	public void SendRcpMsgNetVehicle(int nId, NetworkViewID viewID)
 	{
 		Send("VEHICLE " + nId + " " + viewID);
+	}
+
+	/// <summary>
+	/// The local car's path Z and place, sent each frame.
+	/// </summary>
+	public void SendRcpMsgCarPosition(int nId, float fPlayerZ, Vector3 v3Position, Quaternion qRotation)
+	{
+		Send("POS " + nId + " " + Number(fPlayerZ)
+			+ " " + Number(v3Position.x) + " " + Number(v3Position.y) + " " + Number(v3Position.z)
+			+ " " + Number(qRotation.x) + " " + Number(qRotation.y) + " " + Number(qRotation.z) + " " + Number(qRotation.w));
+	}
+
+	private static string Number(float f)
+	{
+		return f.ToString(CultureInfo.InvariantCulture);
+	}
+
+	private static float Number(string s)
+	{
+		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>
@@ -96,6 +118,39 @@ public class NetRcpMsg : MonoBehaviour
 			}
 			break;
 
+		case "VEHICLE":
+			// The player's network vehicle: its ghost car (found by its NetVehicleNumber) gets the
+			// NetworkCar that the POS messages fill.
+			if (words.Length >= 2)
+			{
+				int nId = int.Parse(words[1]);
+				foreach (NetVehicleNumber number in (NetVehicleNumber[])FindObjectsOfType(typeof(NetVehicleNumber)))
+				{
+					if (number.nNumPlayerId == nId && number.GetComponent<NetworkCar>() == null)
+					{
+						number.gameObject.AddComponent<NetworkCar>();
+					}
+				}
+			}
+			break;
+
+		case "POS":
+			if (words.Length >= 10)
+			{
+				int nIndex = OthersIndex(context, int.Parse(words[1]));
+				if (nIndex >= 0 && context.others[nIndex].visualObj != null)
+				{
+					NetworkCar network = context.others[nIndex].visualObj.GetComponentInChildren<NetworkCar>();
+					if (network != null)
+					{
+						network.SetReceived(Number(words[2]),
+							new Vector3(Number(words[3]), Number(words[4]), Number(words[5])),
+							new Quaternion(Number(words[6]), Number(words[7]), Number(words[8]), Number(words[9])));
+					}
+				}
+			}
+			break;
+
 		case "FINISH":
 			if (words.Length >= 2 && gameState != null && gameState.Arrived != null)
 			{
@@ -129,7 +184,6 @@ public class NetRcpMsg : MonoBehaviour
 			break;
 
 		default:
-			// VEHICLE: the legacy view id needs no handling here.
 			break;
 		}
 	}

@@ -102,6 +102,7 @@ public static class RacePrefabs
 			car.AddComponent<lwCar_Stats>();
 			lwCar_Custom custom = car.AddComponent<lwCar_Custom>();
 			car.AddComponent<VehicleAdapter>();
+			car.AddComponent<NetworkCar>();
 
 			lwCar_Control control = car.GetComponent<lwCar_Control>();
 			control.WheelFL = AddWheel(car, "WheelFL", -0.8f, 1.3f);

@@ -7,20 +7,29 @@ using UnityEngine;
 
 /// <summary>
 /// The game's UDP link between players on this machine (prefab "Network/UDPNetwork", with
-/// NetRcpMsg). Host listens on 127.0.0.1 at the port of the PlayerPrefs setting "NetPort"
-/// (default 25000) and is player 0; Join sends "HELLO" there and gets "WELCOME id". Messages are
-/// short text datagrams, polled each frame without blocking: the host relays what a client sends
-/// to the other clients, and hands every message to NetRcpMsg.
+/// NetRcpMsg). Host listens at the address of the PlayerPrefs setting "NetHost" (default
+/// 127.0.0.1) and the port of "NetPort" (default 25000) and is player 0; Join sends "HELLO" there
+/// and gets "WELCOME id". When a player has joined, the host sends "LOAD race" and both go to the
+/// Loading scene; each one there sends "LOADED id", and once every player is in Loading each one
+/// calls LevelLoader.NetworkLoadLevel. "BYE" tells of a player who left. Messages are short text
+/// datagrams, polled each frame without blocking: the host relays what a client sends to the other
+/// clients, and hands every message to NetRcpMsg.
 /// </summary>
 [AddComponentMenu("Crazy Cars/Network/UDP Connection")]
 public class UDPConnection : MonoBehaviour
 {
+	public const string DEFAULT_HOST = "127.0.0.1";
 	public const int DEFAULT_PORT = 25000;
 	public const int MAX_PLAYERS = 4;
 
 	private UdpClient m_Client;
 	private IPEndPoint m_HostEndPoint;
 	private List<IPEndPoint> m_Peers = new List<IPEndPoint>();
+
+	// The race load: waiting in Loading for the other players' "LOADED".
+	private bool m_bLoading;
+	private bool m_bLoadedSent;
+	private int m_nLoadedCount;
 
 	public bool IsHost { get; private set; }
 	public bool IsConnected { get; private set; }
@@ -30,12 +39,17 @@ public class UDPConnection : MonoBehaviour
 		get { return PlayerPrefs.GetInt("NetPort", DEFAULT_PORT); }
 	}
 
+	public static IPAddress Address
+	{
+		get { return IPAddress.Parse(PlayerPrefs.GetString("NetHost", DEFAULT_HOST)); }
+	}
+
 	public void Host()
 	{
 		Disconnect();
 		try
 		{
-			m_Client = new UdpClient(new IPEndPoint(IPAddress.Loopback, Port));
+			m_Client = new UdpClient(new IPEndPoint(Address, Port));
 		}
 		catch (SocketException e)
 		{
@@ -44,6 +58,7 @@ public class UDPConnection : MonoBehaviour
 		}
 		IsHost = true;
 		IsConnected = true;
+		Network.isServer = true;
 
 		GameContext context = GameSingleton.Instance.context;
 		context.nNetPlayerId = 0;
@@ -53,9 +68,10 @@ public class UDPConnection : MonoBehaviour
 	public void Join()
 	{
 		Disconnect();
-		m_Client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-		m_HostEndPoint = new IPEndPoint(IPAddress.Loopback, Port);
+		m_HostEndPoint = new IPEndPoint(Address, Port);
+		m_Client = new UdpClient(new IPEndPoint(m_HostEndPoint.Address, 0));
 		IsHost = false;
+		Network.isClient = true;
 		SendTo("HELLO", m_HostEndPoint);
 	}
 
@@ -67,6 +83,10 @@ public class UDPConnection : MonoBehaviour
 			{
 				SendTo("BYE", m_HostEndPoint);
 			}
+			if (IsHost)
+			{
+				Send("BYE");
+			}
 			m_Client.Close();
 			m_Client = null;
 		}
@@ -74,6 +94,9 @@ public class UDPConnection : MonoBehaviour
 		m_HostEndPoint = null;
 		IsHost = false;
 		IsConnected = false;
+		m_bLoading = false;
+		Network.isServer = false;
+		Network.isClient = false;
 	}
 
 	/// <summary>
@@ -128,6 +151,45 @@ public class UDPConnection : MonoBehaviour
 			}
 			Receive(Encoding.UTF8.GetString(data), from);
 		}
+
+		if (m_bLoading && Application.loadedLevelName == "Loading")
+		{
+			GameContext context = GameSingleton.Instance.context;
+			if (!m_bLoadedSent)
+			{
+				m_bLoadedSent = true;
+				Send("LOADED " + context.nNetPlayerId);
+			}
+			if (m_nLoadedCount >= context.nOtherCount)
+			{
+				m_bLoading = false;
+				LevelLoader loader = context.GetComponent<LevelLoader>();
+				loader.StartCoroutine(loader.NetworkLoadLevel());
+			}
+		}
+	}
+
+	/// <summary>
+	/// Goes to the Loading scene for the race; NetworkLoadLevel goes on from there.
+	/// </summary>
+	private void LoadRace(GameContext context)
+	{
+		m_bLoading = true;
+		m_bLoadedSent = false;
+		m_nLoadedCount = 0;
+		context.Application_LoadLevel("Race");
+	}
+
+	/// <summary>
+	/// Tells the race that a player left (the legacy network's disconnection messages).
+	/// </summary>
+	private static void Disconnected(string sMessageName)
+	{
+		GameState gameState = GameSingleton.Instance.gameState;
+		if (gameState != null)
+		{
+			gameState.gameObject.SendMessage(sMessageName, null, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	private void Receive(string sMessage, IPEndPoint from)
@@ -148,12 +210,16 @@ public class UDPConnection : MonoBehaviour
 					SendTo("WELCOME " + m_Peers.Count, from);
 					SetPlayerCount(context, m_Peers.Count + 1);
 					Send("PLAYERS " + (m_Peers.Count + 1));
+					// A player has joined the host's race: both load it.
+					Send("LOAD " + context.selectedRace);
+					LoadRace(context);
 				}
 				return;
 			}
 			if (sMessage == "BYE")
 			{
 				m_Peers.Remove(from);
+				Disconnected("OnPlayerDisconnected");
 				return;
 			}
 			// Relay a client's message to the other clients.
@@ -179,6 +245,23 @@ public class UDPConnection : MonoBehaviour
 				SetPlayerCount(context, int.Parse(words[1]));
 				return;
 			}
+			if (words[0] == "LOAD" && words.Length > 1)
+			{
+				context.selectedRace = int.Parse(words[1]);
+				LoadRace(context);
+				return;
+			}
+			if (words[0] == "BYE")
+			{
+				Disconnected("OnDisconnectedFromServer");
+				return;
+			}
+		}
+
+		if (sMessage.StartsWith("LOADED "))
+		{
+			++m_nLoadedCount;
+			return;
 		}
 
 		NetRcpMsg msg = GetComponent<NetRcpMsg>();

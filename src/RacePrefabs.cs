@@ -99,6 +99,10 @@ public static class RacePrefabs
 			// A grounded car slower than 0.1 m/s is held in place each physics step, so the motor
 			// must give the weakest car (Upgrade_AccelerationRange 6) more than 5 m/s² from rest.
 			gameplay.LowSpeedMotorForce = 12f;
+			// Boost adds 20 * fixed step * force of speed each step up to the boost speed, so the
+			// force keeps a step well under the last 1 m/s where the boost fades out.
+			gameplay.BoostForce = 1.0f;
+			gameplay.TurboExtraForce = 0.5f;
 			car.AddComponent<lwCar_Stats>();
 			lwCar_Custom custom = car.AddComponent<lwCar_Custom>();
 			car.AddComponent<VehicleAdapter>();

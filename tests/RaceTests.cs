@@ -57,4 +57,44 @@ public class RaceTests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void CareerRaceWonWithTheBoostEarnsItsStarsAndBountyAndGoesBackToTheCup()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			game.Start();
+			game.RunUntilLevel("menu");
+			game.Seconds(2);
+			int nCashBefore = GameSingleton.Instance.context.GetPlayerCash();
+			Go(game, "Solo");
+			Go(game, "Career");
+			Go(game, "Cup-1");
+			game.Tap("Race0/InvisibleButton");
+			game.Tap("Race0/InvisibleButton");
+			game.RunUntilLevel("Race");
+			game.Seconds(1);
+			GameState race = GameSingleton.Instance.gameState;
+
+			Input.SetAxis("Throttle", 1.0f);
+			Input.SetAxis("Boost", 1.0f);
+			for(int i = 0; i < 120 * 60 && race.phase != GameState.Phase.EndOfRace; ++i)
+				game.Frames(1);
+			Assert.Equal(1, race.Ranking[0]);
+			// The new stars bring rewards: the rewards button comes first, then the end menu.
+			for(int i = 0; i < 20 * 60 && !UIInput.TakesInput(game.Find("RewardsButton")); ++i)
+				game.Frames(1);
+			game.Tap("RewardsButton");
+			Assert.Contains(game.Texts(), t => t.Contains("Turbo - level 2"));
+			game.Tap("EndMenuButton");
+			game.RunUntilLevel("menu");
+			game.Seconds(3);
+
+			Assert.Contains("Rookie Cup : select a race", game.Texts());
+			SaveData save = SaveLoad.Load();
+			Assert.Equal(3, save.careerData.CareerStarCupCount[0][0]);
+			Assert.True(save.playerData.Cash >= nCashBefore + 500 + 1000 + 2000);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
 }

@@ -29,6 +29,8 @@ public class AssetHolder : ScriptableObject
 	public GameObject SoftShadow_Prefab;
 	public GameObject ExplosionPrefab;
 	public GameObject SplinterPrefab;
+	public GameObject PoliceBlock_Prefab;
+	public GameObject BonusTruck_Prefab;
 
 	// Road materials
 	public Material DefaultRoad_Material;

@@ -85,6 +85,8 @@ public static class GameData
 		assets.SoftShadow_Prefab = RacePrefabs.CreateShadow("SoftShadow");
 		assets.ExplosionPrefab = RacePrefabs.CreateEmpty("Explosion");
 		assets.SplinterPrefab = RacePrefabs.CreateEmpty("Splinter");
+		assets.PoliceBlock_Prefab = RacePrefabs.CreatePoliceBlock();
+		assets.BonusTruck_Prefab = RacePrefabs.CreateBonusTruck();
 		assets.DefaultRoad_Material = RacePrefabs.CreateMaterial("DefaultRoad");
 		assets.DefaultTunnel_Material = RacePrefabs.CreateMaterial("DefaultTunnel");
 		assets.ConcreteBorder_Material = RacePrefabs.CreateMaterial("ConcreteBorder");

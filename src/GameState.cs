@@ -1992,6 +1992,7 @@ public class GameState : MonoBehaviour
 
         // Replay off !
         cargp.m_bReplayHit = false;
+        cargp.m_bIsSeekingReplayHit = false;
         cargp.bUsedInCutScene = false;
         cargp.m_ReplayRigidbody = null;
 
@@ -2206,6 +2207,7 @@ public class GameState : MonoBehaviour
 
         // Replay off !
         cargp.m_bReplayHit = false;
+        cargp.m_bIsSeekingReplayHit = false;
         cargp.bUsedInCutScene = false;
         cargp.m_ReplayRigidbody = null;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -20,7 +21,8 @@ public static class RacePrefabs
 
 	/// <summary>
 	/// A track: its config with the control points read from Resources/Tracks/NAME (one control
-	/// point a line: x y z roll width wallHeight, in metres and degrees), the finish line a few
+	/// point a line: x y z roll width wallHeight, in metres and degrees; a line
+	/// "segment S field value ..." sets SegmentData fields of segment S), the finish line a few
 	/// control points before the end, and the main light.
 	/// </summary>
 	public static GameObject CreateTrack(TrackID track)
@@ -51,9 +53,23 @@ public static class RacePrefabs
 	{
 		TextAsset text = (TextAsset)Resources.Load("Tracks/" + sName, typeof(TextAsset));
 		List<ControlPointData> points = new List<ControlPointData>();
+		List<SegmentData> segments = new List<SegmentData>();
 		foreach(string sLine in text.text.Split('\n'))
 		{
 			string[] values = sLine.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if(values.Length > 1 && values[0] == "segment")
+			{
+				int nSegment = int.Parse(values[1], CultureInfo.InvariantCulture);
+				while(segments.Count <= nSegment)
+					segments.Add(new SegmentData());
+				for(int i = 2; i + 1 < values.Length; i += 2)
+				{
+					FieldInfo field = typeof(SegmentData).GetField(values[i]);
+					field.SetValue(segments[nSegment], field.FieldType.IsEnum ? Enum.Parse(field.FieldType, values[i + 1])
+						: Convert.ChangeType(values[i + 1], field.FieldType, CultureInfo.InvariantCulture));
+				}
+				continue;
+			}
 			if(values.Length < 6 || values[0].StartsWith("#"))
 				continue;
 			ControlPointData point = new ControlPointData();
@@ -67,6 +83,7 @@ public static class RacePrefabs
 		TrackData data = ScriptableObject.CreateInstance<TrackData>();
 		data.name = "Track_" + sName;
 		data.controlPointDataArray = points.ToArray();
+		data.segmentDataArray = segments.ToArray();
 		data.requiredObstacles = new Obstacle[0];
 		return data;
 	}
@@ -246,6 +263,67 @@ public static class RacePrefabs
 			text.AddComponent<YUpBillboard>();
 			return ai;
 		}
+	}
+
+	/// <summary>
+	/// A police roadblock: a police car's body on the traffic layer (a kinematic body, its box, the
+	/// "CoM" child and the PoliceBlockCollider) that the traffic manager parks across the road.
+	/// </summary>
+	public static GameObject CreatePoliceBlock()
+	{
+		using(EngineHost.PrefabScope())
+		{
+			GameObject block = new GameObject("PoliceBlock");
+			block.layer = LayerMask.NameToLayer("Traffic");
+			Rigidbody body = block.AddComponent<Rigidbody>();
+			body.mass = 1500f;
+			body.isKinematic = true;
+			BoxCollider box = block.AddComponent<BoxCollider>();
+			box.size = new Vector3(2f, 1.5f, 4.5f);
+			box.center = new Vector3(0f, 0.75f, 0f);
+			AddChild(block, "CoM", new Vector3(0f, 0.5f, 0f));
+			block.AddComponent<PoliceBlockCollider>();
+			return block;
+		}
+	}
+
+	/// <summary>
+	/// The bonus truck's visual body, a traffic visual hung on its logic car by a joint: the cab in
+	/// front (the traffic collider's box) and behind it the open loading bay with the triggers the
+	/// player drives into: the entry at the back, the activation further in and the stuck test
+	/// over the bay.
+	/// </summary>
+	public static GameObject CreateBonusTruck()
+	{
+		using(EngineHost.PrefabScope())
+		{
+			GameObject truck = new GameObject("BonusTruck");
+			truck.layer = LayerMask.NameToLayer("Traffic");
+			truck.AddComponent<Rigidbody>().mass = 8000f;
+			BoxCollider box = truck.AddComponent<BoxCollider>();
+			box.size = new Vector3(2.5f, 3f, 4f);
+			box.center = new Vector3(0f, 1.5f, 0f);
+			truck.AddComponent<FixedJoint>();
+			TrafficVisual visual = truck.AddComponent<TrafficVisual>();
+			visual.frontWheels = new Transform[] { AddChild(truck, "Wheel_FL", new Vector3(-1f, 0.5f, 0f)).transform, AddChild(truck, "Wheel_FR", new Vector3(1f, 0.5f, 0f)).transform };
+			visual.backWheels = new Transform[] { AddChild(truck, "Wheel_RL", new Vector3(-1f, 0.5f, -10f)).transform, AddChild(truck, "Wheel_RR", new Vector3(1f, 0.5f, -10f)).transform };
+			visual.headLights = new GameObject[] { AddChild(truck, "HeadLights", new Vector3(0f, 0.5f, 2f)) };
+			visual.tailLights = new GameObject[] { AddChild(truck, "TailLights", new Vector3(0f, 0.5f, -12f)) };
+			truck.AddComponent<TrafficCollider>();
+			AddTruckTrigger(truck, BonusTruckTrigger.TriggerEvent.Enter, -11f, 2f);
+			AddTruckTrigger(truck, BonusTruckTrigger.TriggerEvent.Activate, -5f, 2f);
+			AddTruckTrigger(truck, BonusTruckTrigger.TriggerEvent.Test, -7f, 8f);
+			return truck;
+		}
+	}
+
+	static void AddTruckTrigger(GameObject truck, BonusTruckTrigger.TriggerEvent triggerEvent, float z, float fLength)
+	{
+		GameObject go = AddChild(truck, "Trigger" + triggerEvent, new Vector3(0f, 1.5f, z));
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(2.5f, 3f, fLength);
+		go.AddComponent<BonusTruckTrigger>().triggerEvent = triggerEvent;
 	}
 
 	/// <summary>

@@ -7,6 +7,8 @@ using System.Collections.Generic;
 /// kinematic logic body (SimpleTrafficVehicle) with a physical visual body (TrafficVisual,
 /// TrafficCollider) hung on it by a joint. Cars that fall out of the window come back ahead of
 /// the player on a random lane. It also keeps the AIs (IAI) inside traffic in the right bubble.
+/// The segments coming into the window ahead bring their bonus truck (a traffic vehicle on the
+/// segment's lane) and, once GameState has called the police, their police roadblock.
 /// Lanes: lane index x is x lane widths from the centre line, positive on the player's side
 /// (against v3Left); lane centres are at +-0.5, +-1.5, ...; cars on lanes below 0 come
 /// the other way.
@@ -34,6 +36,11 @@ public class TrafficManager : MonoBehaviour
 	private Dictionary<int, TrafficBubble> m_bubbles = new Dictionary<int, TrafficBubble>();
 	private List<IAI> m_pnjs = new List<IAI>();
 	private List<TrafficInstance> m_instances = new List<TrafficInstance>();
+	private TrafficInstance m_truck;
+	private int m_nTruckSegment = -1;
+	private GameObject m_policeBlock;
+	private float m_fPoliceBlockIndex;
+	private int m_nPoliceSegment = -1;
 
 	private float PlayerPathIndex
 	{
@@ -50,6 +57,9 @@ public class TrafficManager : MonoBehaviour
 		PathIndexPerBubble = controlPointsPerBubble * m_path.PathIndexPerControlPoint;
 		for (int i = 0; i < vehicleCount; ++i)
 			m_instances.Add(CreateVehicle(i));
+		m_truck = CreateInstance("BonusTruck", (GameObject)Instantiate(AssetHolder.get().BonusTruck_Prefab));
+		m_policeBlock = (GameObject)Instantiate(AssetHolder.get().PoliceBlock_Prefab);
+		m_policeBlock.SetActiveRecursively(false);
 	}
 
 	public void SetPlayerCar(lwCar_Gameplay playerCar)
@@ -66,7 +76,7 @@ public class TrafficManager : MonoBehaviour
 	public void SetActive(bool bActive)
 	{
 		m_bActive = bActive;
-		foreach (TrafficInstance instance in m_instances)
+		foreach (TrafficInstance instance in AllInstances)
 		{
 			bool bShow = bActive && instance.HasFlag(TrafficInstance.StateFlag.Usable);
 			instance.vehicle.gameObject.SetActiveRecursively(bShow);
@@ -80,17 +90,23 @@ public class TrafficManager : MonoBehaviour
 	public void StopTraffic()
 	{
 		m_bStopped = true;
-		foreach (TrafficInstance instance in m_instances)
+		foreach (TrafficInstance instance in AllInstances)
 			instance.SetFlag(TrafficInstance.StateFlag.Stopped, true);
 	}
 
 	/// <summary>
-	/// Every car is placed again ahead of the player (cars still in a crash cut scene once it ends).
+	/// Every car is placed again ahead of the player (cars still in a crash cut scene once it ends);
+	/// a roadblock not yet passed comes back too.
 	/// </summary>
 	public void PlayerRespawned()
 	{
 		foreach (TrafficInstance instance in m_instances)
 			instance.SetFlag(TrafficInstance.StateFlag.Usable, false);
+		if (m_policeBlock.active)
+		{
+			m_policeBlock.SetActiveRecursively(false);
+			m_nPoliceSegment = -1;
+		}
 	}
 
 	public bool IsInsideTraffic(IAI ai)
@@ -129,6 +145,9 @@ public class TrafficManager : MonoBehaviour
 		bubble.bIsTunnel = m_path.IsTunnelAt(nBubble * N + N / 2);
 		bubble.bIsBubbleBeforeRaceEnd = (nBubble + 1) * N <= m_path.endControlPointIndex * m_path.PathIndexPerControlPoint;
 		bubble.nAvailableLaneCount = 2 * LaneCount(bubble.pathPoints[N / 2 + 1]);
+		SegmentData segment = m_path.GetSegmentAt(nBubble * N + N / 2);
+		if (segment.bonusTruck)
+			bubble.nBonusTruckLaneIndex = segment.laneIndex;
 		m_bubbles[nBubble] = bubble;
 		return bubble;
 	}
@@ -168,6 +187,8 @@ public class TrafficManager : MonoBehaviour
 			if (!instance.HasFlag(TrafficInstance.StateFlag.Usable) && !m_bStopped)
 				Place(instance, fPlayer + Random.Range(1f, bubblesAhead) * N);
 		}
+		if (!m_bStopped)
+			UpdateTruckAndPolice(fPlayer);
 
 		int nPlayerBubble = Mathf.FloorToInt(fPlayer / N);
 		if (nPlayerBubble != m_nPlayerBubble)
@@ -184,6 +205,72 @@ public class TrafficManager : MonoBehaviour
 		m_bubbles.Clear();
 		m_pnjs.Clear();
 		m_instances.Clear();
+		m_truck = null;
+		m_policeBlock = null;
+	}
+
+	private IEnumerable<TrafficInstance> AllInstances
+	{
+		get
+		{
+			foreach (TrafficInstance instance in m_instances)
+				yield return instance;
+			yield return m_truck;
+		}
+	}
+
+	/// <summary>
+	/// The truck leaves the window like the cars; the roadblock counts as avoided once the player
+	/// is past it. The next segments of the window ahead (from half a bubble ahead) bring their
+	/// truck on the segment's lane and, when the police are called, their roadblock across the
+	/// road at policeControlPointIndex.
+	/// </summary>
+	private void UpdateTruckAndPolice(float fPlayer)
+	{
+		int N = PathIndexPerBubble;
+		if (m_truck.HasFlag(TrafficInstance.StateFlag.Usable))
+		{
+			float fIndex = GlobalPathIndex(m_truck);
+			if (fIndex < fPlayer - bubblesBehind * N || fIndex > fPlayer + bubblesAhead * N)
+				Park(m_truck);
+			else if (m_truck.fBubblePathIndex < 1f || m_truck.fBubblePathIndex >= N + 1)
+				SetBubble(m_truck, fIndex);
+		}
+		if (m_policeBlock.active && !m_playerCar.bUsedInCutScene && fPlayer > m_fPoliceBlockIndex + 0.5f * m_path.PathIndexPerControlPoint)
+		{
+			m_policeBlock.SetActiveRecursively(false);
+			lwCar_Stats stats = m_playerCar.GetComponent<lwCar_Stats>();
+			if (stats != null)
+				stats.PoliceAvoidedCount++;
+			GameSingleton.Instance.context.UpdateIncAvoidedPoliceCount();
+		}
+
+		PathService service = m_path.pathService;
+		float fFrom = fPlayer + 0.5f * N;
+		float fTo = Mathf.Min(fPlayer + bubblesAhead * N, m_path.LastPathIndex);
+		for (int s = m_path.GetSegmentIndexAt(fFrom); s <= m_path.GetSegmentIndexAt(fTo); ++s)
+		{
+			SegmentData segment = service.GetSegmentData(s);
+			float fFirst = service.GetSegmentFirstControlPoint(s);
+			float fTruck = (fFirst + segment.controlPointIndex) * m_path.PathIndexPerControlPoint;
+			if (segment.bonusTruck && s > m_nTruckSegment && !m_truck.HasFlag(TrafficInstance.StateFlag.Usable) && fTruck >= fFrom && fTruck <= fTo)
+			{
+				m_nTruckSegment = s;
+				PlaceOnLane(m_truck, fTruck, segment.laneIndex + 0.5f, trafficSpeed);
+			}
+			float fBlock = (fFirst + segment.policeControlPointIndex) * m_path.PathIndexPerControlPoint;
+			if (segment.policeRoadBlock && s > m_nPoliceSegment && !m_policeBlock.active && fBlock >= fFrom && fBlock <= fTo
+				&& GameSingleton.Instance.gameState.isPoliceCalled)
+			{
+				m_nPoliceSegment = s;
+				m_fPoliceBlockIndex = fBlock;
+				// Across the player's lanes, its front toward the centre line.
+				PathPoint p = m_path.GetPathPoint(Mathf.RoundToInt(fBlock));
+				m_policeBlock.transform.position = p.v3Position - laneWidth * p.v3Left;
+				m_policeBlock.transform.rotation = Quaternion.LookRotation(p.v3Left, p.v3Normal);
+				m_policeBlock.SetActiveRecursively(true);
+			}
+		}
 	}
 
 	private int ActiveCount
@@ -230,11 +317,9 @@ public class TrafficManager : MonoBehaviour
 		TrafficCollider trafficCollider = instance.visual.GetComponent<TrafficCollider>();
 		if (trafficCollider.bUsedInCutScene)
 			return;
-		TrafficVehicleBase vehicle = instance.vehicle;
 		if (fGlobalIndex > m_path.LastPathIndex || m_path.GetSegmentAt(fGlobalIndex).trafficDensity <= 0f)
 		{
-			vehicle.gameObject.SetActiveRecursively(false);
-			instance.visual.SetActiveRecursively(false);
+			Park(instance);
 			return;
 		}
 
@@ -243,13 +328,17 @@ public class TrafficManager : MonoBehaviour
 		float fSign = Random.value < fForward ? 1f : -1f;
 		int nLanes = LaneCount(m_path.GetPathPoint(Mathf.RoundToInt(fGlobalIndex)));
 		float fLane = fSign * (Random.Range(0, nLanes) + 0.5f);
+		PlaceOnLane(instance, fGlobalIndex, fLane, trafficSpeed * Random.Range(0.8f, 1.2f));
+	}
 
+	private void PlaceOnLane(TrafficInstance instance, float fGlobalIndex, float fLane, float fSpeed)
+	{
+		TrafficVehicleBase vehicle = instance.vehicle;
 		SetBubble(instance, fGlobalIndex);
 		instance.fLaneIndex = fLane;
 		instance.nInitialLaneIndex = Mathf.FloorToInt(fLane);
 		instance.state = TrafficInstance.StateFlag.Usable | TrafficInstance.StateFlag.InsideWindow;
 
-		float fSpeed = trafficSpeed * Random.Range(0.8f, 1.2f);
 		vehicle.Speed = fSpeed * m_path.meter2VisualPathIndex;
 		vehicle.gameObject.SetActiveRecursively(true);
 		instance.visual.layer = LayerMask.NameToLayer("Traffic");
@@ -258,6 +347,13 @@ public class TrafficManager : MonoBehaviour
 		visualBody.angularVelocity = Vector3.zero;
 		vehicle.SetVisible(true);
 		visualBody.velocity = fSpeed * vehicle.transform.forward;
+	}
+
+	private void Park(TrafficInstance instance)
+	{
+		instance.SetFlag(TrafficInstance.StateFlag.Usable, false);
+		instance.vehicle.gameObject.SetActiveRecursively(false);
+		instance.visual.SetActiveRecursively(false);
 	}
 
 	// Drops the bubbles behind the window that no car or AI uses any more.
@@ -283,18 +379,9 @@ public class TrafficManager : MonoBehaviour
 			m_bubbles.Remove(nBubble);
 	}
 
-	// A traffic car: a kinematic logic body and a physical visual body hung on it by a joint,
-	// both parked until placed.
+	// A traffic car: its physical visual body, hung on a logic body by CreateInstance.
 	private TrafficInstance CreateVehicle(int nIndex)
 	{
-		GameObject logic = new GameObject("TrafficVehicle_" + nIndex);
-		Rigidbody logicBody = logic.AddComponent<Rigidbody>();
-		logicBody.isKinematic = true;
-		logicBody.useGravity = false;
-		logic.AddComponent<AudioSource>();
-		logic.AddComponent<TrafficSFX>();
-		SimpleTrafficVehicle vehicle = logic.AddComponent<SimpleTrafficVehicle>();
-
 		GameObject visual = new GameObject("TrafficVisual_" + nIndex);
 		visual.layer = LayerMask.NameToLayer("Traffic");
 		Rigidbody visualBody = visual.AddComponent<Rigidbody>();
@@ -308,7 +395,22 @@ public class TrafficManager : MonoBehaviour
 		trafficVisual.backWheels = new Transform[] { AddChild(visual, "Wheel_RL", -0.8f, -1.3f), AddChild(visual, "Wheel_RR", 0.8f, -1.3f) };
 		trafficVisual.headLights = new GameObject[] { AddChild(visual, "HeadLights", 0f, 2.2f).gameObject };
 		trafficVisual.tailLights = new GameObject[] { AddChild(visual, "TailLights", 0f, -2.2f).gameObject };
-		TrafficCollider trafficCollider = visual.AddComponent<TrafficCollider>();
+		visual.AddComponent<TrafficCollider>();
+		return CreateInstance("TrafficVehicle_" + nIndex, visual);
+	}
+
+	// The logic body of a traffic vehicle with its visual (TrafficVisual, TrafficCollider, joint)
+	// hung on it, both parked until placed.
+	private TrafficInstance CreateInstance(string sName, GameObject visual)
+	{
+		GameObject logic = new GameObject(sName);
+		Rigidbody logicBody = logic.AddComponent<Rigidbody>();
+		logicBody.isKinematic = true;
+		logicBody.useGravity = false;
+		logic.AddComponent<AudioSource>();
+		logic.AddComponent<TrafficSFX>();
+		SimpleTrafficVehicle vehicle = logic.AddComponent<SimpleTrafficVehicle>();
+		TrafficCollider trafficCollider = visual.GetComponent<TrafficCollider>();
 		trafficCollider.vehicle = vehicle;
 		trafficCollider.CollisionEnterEvent += OnTrafficCrash;
 

@@ -12,7 +12,7 @@ public class lwCar_Stats : MonoBehaviour
 	public int CrashCount { get; private set; }
 
 	/// <summary>
-	/// Police chases survived without a crash; nothing in this build counts them yet.
+	/// Police roadblocks passed without a crash (counted by the TrafficManager).
 	/// </summary>
 	public int PoliceAvoidedCount { get; set; }
 

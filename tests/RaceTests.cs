@@ -97,4 +97,78 @@ public class RaceTests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
+
+	/// <summary>
+	/// A free run on Seaport (its segments hold a bonus truck and police roadblocks) until the
+	/// race starts, the throttle held.
+	/// </summary>
+	static GameState StartSeaport(GameRunner game)
+	{
+		game.Start();
+		game.RunUntilLevel("menu");
+		game.Seconds(2);
+		Go(game, "Solo");
+		Go(game, "FreeRun");
+		game.Tap("Race1/InvisibleButton");
+		game.Tap("Race1/InvisibleButton");
+		game.RunUntilLevel("Race");
+		game.Seconds(1);
+		GameState race = GameSingleton.Instance.gameState;
+		Input.SetAxis("Throttle", 1.0f);
+		for(int i = 0; i < 20 * 60 && race.phase != GameState.Phase.Racing; ++i)
+			game.Frames(1);
+		return race;
+	}
+
+	[Fact]
+	public void PoliceCalledPutARoadblockAcrossTheRoadAheadAndPassingItCounts()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			GameState race = StartSeaport(game);
+			race.isPoliceCalled = true;
+			game.Frames(2);
+			Assert.Contains("POLICE!", game.Texts());
+			PoliceBlockCollider block = EngineHost.SceneObjects().Where(go => go.active)
+				.Select(go => go.GetComponent<PoliceBlockCollider>()).Single(b => b != null);
+			Assert.Equal(LayerMask.NameToLayer("Traffic"), block.gameObject.layer);
+			Assert.NotNull(block.centerOfMass);
+			NeverEndingPath path = GameSingleton.Instance.pathAdapter;
+			float fBlock = path.LocatePathIndex(block.transform.position, 150f);
+			Assert.InRange(fBlock, GameSingleton.Instance.dynamicRoad.PlayerPathIndex + 10f, path.LastPathIndex);
+			Assert.True(Mathf.Abs(Vector3.Dot(block.transform.forward, path.GetPathPoint(Mathf.RoundToInt(fBlock)).v3Left)) > 0.99f);
+
+			// The car put on the free side of the road just before it drives past.
+			PathPoint p = path.GetPathPoint(Mathf.RoundToInt(fBlock) - 15);
+			Rigidbody car = race.playerObj.rigidbody;
+			car.position = car.transform.position = p.v3Position + 8f * p.v3Left + 0.5f * p.v3Normal;
+			car.rotation = car.transform.rotation = Quaternion.LookRotation(p.v3Tangent, p.v3Normal);
+			car.velocity = 45f * p.v3Tangent;
+			game.Seconds(2);
+			Assert.Equal(0, race.playerObj.GetComponent<lwCar_Stats>().CrashCount);
+			Assert.Equal(1, race.playerObj.GetComponent<lwCar_Stats>().PoliceAvoidedCount);
+			Assert.Equal(1, GameSingleton.Instance.context.GetSaveGame().successData.nPoliceWithoutAccidentCount);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void DrivingIntoTheBonusTruckPaysTheTruckCash()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			GameState race = StartSeaport(game);
+			GameObject truck = EngineHost.SceneObjects().Single(go => go.active && go.GetComponentsInChildren<BonusTruckTrigger>().Length == 3);
+
+			// The car put on the truck's lane a few metres behind it, a little faster.
+			Rigidbody car = race.playerObj.rigidbody;
+			car.position = car.transform.position = truck.transform.position - 22f * truck.transform.forward + 0.5f * truck.transform.up;
+			car.rotation = car.transform.rotation = truck.transform.rotation;
+			car.velocity = truck.rigidbody.velocity + 10f * truck.transform.forward;
+			game.Seconds(2);
+			Assert.Equal(GameSingleton.Instance.config.truckCash, race.playerObj.GetComponent<lwCar_Stats>().GetStats(Stats.Truck));
+			Assert.Contains(game.Texts(), t => t.StartsWith("BONUS TRUCK"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
 }

@@ -13,22 +13,32 @@ public class RaceTests
 		game.Seconds(1.5f);
 	}
 
+	/// <summary>
+	/// From a new game to the start of a race: Solo, the mode (FreeRun or Career), the cup if any,
+	/// then the race picked twice.
+	/// </summary>
+	static GameState StartRace(GameRunner game, string sMode, string sCup, string sRace)
+	{
+		game.Start();
+		game.RunUntilLevel("menu");
+		game.Seconds(2);
+		Go(game, "Solo");
+		Go(game, sMode);
+		if(sCup != null)
+			Go(game, sCup);
+		game.Tap(sRace + "/InvisibleButton");
+		game.Tap(sRace + "/InvisibleButton");
+		game.RunUntilLevel("Race");
+		game.Seconds(1);
+		return GameSingleton.Instance.gameState;
+	}
+
 	[Fact]
 	public void FreeRunWithTheThrottleHeldFinishesAndSavesTheBestTime()
 	{
 		using(GameRunner game = new GameRunner())
 		{
-			game.Start();
-			game.RunUntilLevel("menu");
-			game.Seconds(2);
-			int nCashBefore = GameSingleton.Instance.context.GetSaveGame().playerData.Cash;
-			Go(game, "Solo");
-			Go(game, "FreeRun");
-			game.Tap("Race0/InvisibleButton");
-			game.Tap("Race0/InvisibleButton");
-			game.RunUntilLevel("Race");
-			game.Seconds(1);
-			GameState race = GameSingleton.Instance.gameState;
+			GameState race = StartRace(game, "FreeRun", null, "Race0");
 			Assert.NotNull(race);
 
 			Input.SetAxis("Throttle", 1.0f);
@@ -53,7 +63,7 @@ public class RaceTests
 			SaveData save = SaveLoad.Load();
 			Assert.Equal(fTime, save.freeRun.FreeRunBestTime[0].fTime);
 			Assert.Equal(nRank, save.freeRun.FreeRunBestRank[0].nRank);
-			Assert.True(save.playerData.Cash >= nCashBefore);
+			Assert.True(save.playerData.Cash >= SaveLoad.STARTING_CASH);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
@@ -63,18 +73,7 @@ public class RaceTests
 	{
 		using(GameRunner game = new GameRunner())
 		{
-			game.Start();
-			game.RunUntilLevel("menu");
-			game.Seconds(2);
-			int nCashBefore = GameSingleton.Instance.context.GetPlayerCash();
-			Go(game, "Solo");
-			Go(game, "Career");
-			Go(game, "Cup-1");
-			game.Tap("Race0/InvisibleButton");
-			game.Tap("Race0/InvisibleButton");
-			game.RunUntilLevel("Race");
-			game.Seconds(1);
-			GameState race = GameSingleton.Instance.gameState;
+			GameState race = StartRace(game, "Career", "Cup-1", "Race0");
 
 			Input.SetAxis("Throttle", 1.0f);
 			Input.SetAxis("Boost", 1.0f);
@@ -93,7 +92,7 @@ public class RaceTests
 			Assert.Contains("Rookie Cup : select a race", game.Texts());
 			SaveData save = SaveLoad.Load();
 			Assert.Equal(3, save.careerData.CareerStarCupCount[0][0]);
-			Assert.True(save.playerData.Cash >= nCashBefore + 500 + 1000 + 2000);
+			Assert.True(save.playerData.Cash >= SaveLoad.STARTING_CASH + 500 + 1000 + 2000);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
@@ -104,16 +103,7 @@ public class RaceTests
 	/// </summary>
 	static GameState StartSeaport(GameRunner game)
 	{
-		game.Start();
-		game.RunUntilLevel("menu");
-		game.Seconds(2);
-		Go(game, "Solo");
-		Go(game, "FreeRun");
-		game.Tap("Race1/InvisibleButton");
-		game.Tap("Race1/InvisibleButton");
-		game.RunUntilLevel("Race");
-		game.Seconds(1);
-		GameState race = GameSingleton.Instance.gameState;
+		GameState race = StartRace(game, "FreeRun", null, "Race1");
 		Input.SetAxis("Throttle", 1.0f);
 		for(int i = 0; i < 20 * 60 && race.phase != GameState.Phase.Racing; ++i)
 			game.Frames(1);

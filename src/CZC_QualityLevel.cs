@@ -6,7 +6,5 @@ public enum CZC_QualityLevel
 	Fastest,
 	Fast,
 	Simple,
-	Good,
-	Beautiful,
-	Fantastic
+	Good
 }

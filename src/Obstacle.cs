@@ -3,6 +3,5 @@
 /// </summary>
 public enum Obstacle
 {
-	Accident,
-	RoadWorks
+	Accident
 }

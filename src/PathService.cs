@@ -15,12 +15,10 @@ public class PathService : MonoBehaviour
 
 	// Global control points, positions relative to this object (placed at the origin).
 	private List<PathPoint> m_controlPoints = new List<PathPoint>();
-	private List<int> m_trackFirstControlPoint = new List<int>();
 
-	// Global segments: data, first control point and track.
+	// Global segments: data and first control point.
 	private List<SegmentData> m_segments = new List<SegmentData>();
 	private List<int> m_segmentFirstControlPoint = new List<int>();
-	private List<int> m_segmentTrack = new List<int>();
 
 	public int ControlPointCount
 	{
@@ -35,10 +33,8 @@ public class PathService : MonoBehaviour
 	public void Init()
 	{
 		m_controlPoints.Clear();
-		m_trackFirstControlPoint.Clear();
 		m_segments.Clear();
 		m_segmentFirstControlPoint.Clear();
-		m_segmentTrack.Clear();
 
 		for (int t = 0; t < tracks.Count; ++t)
 		{
@@ -49,7 +45,6 @@ public class PathService : MonoBehaviour
 
 			// The joint control point is already in the list from the previous track.
 			int nFirst = m_controlPoints.Count == 0 ? 0 : m_controlPoints.Count - 1;
-			m_trackFirstControlPoint.Add(nFirst);
 			for (int i = (t == 0 ? 0 : 1); i < nCount; ++i)
 				m_controlPoints.Add(points[i]);
 
@@ -61,7 +56,6 @@ public class PathService : MonoBehaviour
 					segment = data.segmentDataArray[s];
 				m_segments.Add(segment ?? new SegmentData());
 				m_segmentFirstControlPoint.Add(nFirst + s * ControlPointsPerSegment);
-				m_segmentTrack.Add(t);
 			}
 		}
 	}
@@ -74,14 +68,6 @@ public class PathService : MonoBehaviour
 	public int GetControlPointCount(int nTrackIndex)
 	{
 		return tracks[nTrackIndex].TrackAsset.controlPointDataArray.Length;
-	}
-
-	/// <summary>
-	/// Global index of the first control point of a track.
-	/// </summary>
-	public int GetTrackFirstControlPoint(int nTrackIndex)
-	{
-		return m_trackFirstControlPoint[nTrackIndex];
 	}
 
 	public PathPoint GetControlPoint(int nGlobalIndex)
@@ -107,11 +93,6 @@ public class PathService : MonoBehaviour
 		if (nSegment + 1 < m_segments.Count)
 			return m_segmentFirstControlPoint[nSegment + 1];
 		return m_controlPoints.Count - 1;
-	}
-
-	public int GetSegmentTrack(int nSegment)
-	{
-		return m_segmentTrack[nSegment];
 	}
 
 	/// <summary>

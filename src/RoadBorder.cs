@@ -6,5 +6,4 @@ using UnityEngine;
 [AddComponentMenu("Crazy Cars/Road/Road Border")]
 public class RoadBorder : MonoBehaviour
 {
-	public RoadBorderMaterial borderMaterial;
 }

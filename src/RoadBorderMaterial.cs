@@ -3,6 +3,5 @@
 /// </summary>
 public enum RoadBorderMaterial
 {
-	Concrete,
-	Metal
+	Concrete
 }

@@ -154,6 +154,21 @@ public static class MenuLevel
 	}
 
 	/// <summary>
+	/// The two screen-edge placements of a sliding bar, each with its background and its arrow.
+	/// </summary>
+	static void AddSlideArrows(GameObject bar, out EZScreenPlacement left, out EZScreenPlacement right,
+		out UIButton bgLeft, out UIButton bgRight, out UIButton arrowLeft, out UIButton arrowRight)
+	{
+		left = AddPlacement(bar, "LeftPlacement", -Camera2D.s_Width);
+		right = AddPlacement(bar, "RightPlacement", Camera2D.s_Width);
+		bgLeft = AddButton(left.gameObject, "BGLeft", "");
+		bgRight = AddButton(right.gameObject, "BGRight", "");
+		arrowLeft = AddButton(left.gameObject, "ArrowLeft", "");
+		arrowRight = AddButton(right.gameObject, "ArrowRight", "");
+		bgLeft.width = bgRight.width = 40.0f;
+	}
+
+	/// <summary>
 	/// The bar of races: one race button per track in track order, parked under the hidden root
 	/// until a setup puts them in the slots of the slide.
 	/// </summary>
@@ -166,13 +181,8 @@ public static class MenuLevel
 		GameObject slide = BootLevels.AddChild(bar, "TopBarXSlide");
 		TopBarXSlide xSlide = slide.AddComponent<TopBarXSlide>();
 		topBar.m_TopBarXSlide = xSlide;
-		xSlide.m_LeftPlacement = AddPlacement(bar, "LeftPlacement", -Camera2D.s_Width);
-		xSlide.m_RightPlacement = AddPlacement(bar, "RightPlacement", Camera2D.s_Width);
-		xSlide.m_BGTopBarLeft = AddButton(xSlide.m_LeftPlacement.gameObject, "BGLeft", "");
-		xSlide.m_BGTopBarRight = AddButton(xSlide.m_RightPlacement.gameObject, "BGRight", "");
-		xSlide.m_LeftButton = AddButton(xSlide.m_LeftPlacement.gameObject, "ArrowLeft", "");
-		xSlide.m_RightButton = AddButton(xSlide.m_RightPlacement.gameObject, "ArrowRight", "");
-		xSlide.m_BGTopBarLeft.width = xSlide.m_BGTopBarRight.width = 40.0f;
+		AddSlideArrows(bar, out xSlide.m_LeftPlacement, out xSlide.m_RightPlacement, out xSlide.m_BGTopBarLeft,
+			out xSlide.m_BGTopBarRight, out xSlide.m_LeftButton, out xSlide.m_RightButton);
 		xSlide.m_HiddenRaceRoot = BootLevels.AddChild(bar, "HiddenRaceRoot").transform;
 
 		int nTrackCount = AssetHolder.get().GetTrackCount();
@@ -216,13 +226,8 @@ public static class MenuLevel
 		GameObject slide = BootLevels.AddChild(bar, "BottomBarXSlide");
 		BottomBarXSlide xSlide = slide.AddComponent<BottomBarXSlide>();
 		bottomBar.m_BottomBarXSlide = xSlide;
-		xSlide.m_LeftPlacement = AddPlacement(bar, "LeftPlacement", -Camera2D.s_Width);
-		xSlide.m_RightPlacement = AddPlacement(bar, "RightPlacement", Camera2D.s_Width);
-		xSlide.m_BGTopBarLeft = AddButton(xSlide.m_LeftPlacement.gameObject, "BGLeft", "");
-		xSlide.m_BGTopBarRight = AddButton(xSlide.m_RightPlacement.gameObject, "BGRight", "");
-		xSlide.m_LeftButton = AddButton(xSlide.m_LeftPlacement.gameObject, "ArrowLeft", "");
-		xSlide.m_RightButton = AddButton(xSlide.m_RightPlacement.gameObject, "ArrowRight", "");
-		xSlide.m_BGTopBarLeft.width = xSlide.m_BGTopBarRight.width = 40.0f;
+		AddSlideArrows(bar, out xSlide.m_LeftPlacement, out xSlide.m_RightPlacement, out xSlide.m_BGTopBarLeft,
+			out xSlide.m_BGTopBarRight, out xSlide.m_LeftButton, out xSlide.m_RightButton);
 
 		xSlide.m_TextDefil = AddText(bar, "TextDefil", "str_none");
 		xSlide.m_TextItemSelected = AddText(bar, "TextItemSelected", "str_none");

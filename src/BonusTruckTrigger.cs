@@ -5,7 +5,6 @@ using UnityEngine;
 /// stuck test). It forwards the player car's enter, stay and exit to lwCar_Gameplay with its
 /// event kind and its own collider. A car with several colliders counts once.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Traffic/Bonus Truck Trigger")]
 public class BonusTruckTrigger : MonoBehaviour
 {
 	public enum TriggerEvent

@@ -4,7 +4,6 @@ using UnityEngine;
 /// The sound set of one car, held in AssetHolder.CarClipsArray_Prefab: clips indexed by CLIP
 /// and the engine sound tuning.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Car/Clips")]
 public class Clips : MonoBehaviour
 {
 	public AudioClip[] clips;

@@ -4,7 +4,6 @@ using UnityEngine;
 /// Trigger child of the player car around its body: cars passing through it are reported to
 /// lwCar_Gameplay as dodges (it filters the Traffic, AI and CollidingTraffic layers itself).
 /// </summary>
-[AddComponentMenu("Crazy Cars/Car/Dodge Trigger")]
 public class DodgeTrigger : MonoBehaviour
 {
 	private lwCar_Gameplay m_Car;

@@ -4,7 +4,6 @@ using UnityEngine;
 /// Dynamic reflection of the car body, added on high quality settings. Renders nothing in this
 /// build; it keeps the light the reflection follows.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Car/Dyn Cube Map")]
 public class DynCubeMap : MonoBehaviour
 {
 	public Light mainLight;

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 /// destroyed behind.
 /// It also tracks the player's path point and gives the spawn poses.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Road/Dynamic Road")]
 public class DynamicRoad : MonoBehaviour
 {
 	public Transform playerTransform;

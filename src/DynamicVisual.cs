@@ -6,7 +6,6 @@ using System.Collections.Generic;
 /// player's one, propsCountPerSegment * SegmentData.propsDensity props stand beside the road,
 /// alternating sides. Props are blank placeholders.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Road/Dynamic Visual")]
 public class DynamicVisual : MonoBehaviour
 {
 	public int visiblePropsSegmentCount = 3;

@@ -4,7 +4,6 @@ using UnityEngine;
 /// Trigger on the finish line prefab. A car entering it is reported to the registered delegate
 /// with its race id: 0 for the player, AIBrain.ID for an AI.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Core/Finish Line Trigger")]
 public class FinishLineTrigger : MonoBehaviour
 {
 	public delegate void OnFinishLineDelegate(int nCarId);

@@ -10,7 +10,6 @@ using UnityEngine;
 /// Each label is a SpriteText child found by name (CountDown, Speed, Boost, Rank, Progress, Time,
 /// GFX, Gyro, Reward, RewardsText, Pause, Message) or created when the prefab has none.
 /// </summary>
-[AddComponentMenu("Crazy Cars/GUI/Hud")]
 public class Hud : MonoBehaviour
 {
 	public enum GFX

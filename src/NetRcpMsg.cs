@@ -11,7 +11,6 @@ using UnityEngine;
 /// Players have ids 0 (host) to n-1; the other players sit in GameContext.others in id order,
 /// so a race slot is 0 for the local player and 1 + the others index for the rest.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Network/Net Rcp Msg")]
 public class NetRcpMsg : MonoBehaviour
 {
 	private UDPConnection Connection

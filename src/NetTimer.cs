@@ -4,7 +4,6 @@ using UnityEngine;
 /// Race clock of a network race: counts real time, so every peer measures the same duration
 /// whatever its time scale.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Network/Net Timer")]
 public class NetTimer : Timer
 {
 	private float m_fStartRealTime;

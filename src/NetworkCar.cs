@@ -5,7 +5,6 @@ using UnityEngine;
 /// ghost car (with NetVehicleNumber) holds the last Z received for its player and is moved to the
 /// place received.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Network/Network Car")]
 public class NetworkCar : MonoBehaviour
 {
 	public float PlayerZ;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 /// Before the first and after the last control point the path goes on straight. Positions are
 /// world positions (the path service sits at the origin).
 /// </summary>
-[AddComponentMenu("Crazy Cars/Road/Never Ending Path")]
 public class NeverEndingPath : MonoBehaviour
 {
 	public PathService pathService;

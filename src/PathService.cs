@@ -6,7 +6,6 @@ using System.Collections.Generic;
 /// tracks share their joint control point (the last of one is the first of the next). A segment
 /// is four control points of one track; segment s of a track holds its SegmentData[s].
 /// </summary>
-[AddComponentMenu("Crazy Cars/Road/Path Service")]
 public class PathService : MonoBehaviour
 {
 	public const int ControlPointsPerSegment = 4;

@@ -4,7 +4,6 @@ using UnityEngine;
 /// Spark emitter in the player car's children. EmitSparks moves the emitter to a contact point
 /// and lets it emit for one frame, the more sparks the higher the intensity (0..1).
 /// </summary>
-[AddComponentMenu("Crazy Cars/Car/Sparks")]
 public class Sparks : MonoBehaviour
 {
 	public ParticleEmitter sparksEmitter;

@@ -4,7 +4,6 @@ using UnityEngine;
 /// Race clock: counts game time (scaled, so slow motion slows it) from StartTimer until
 /// PauseTimer.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Core/Timer")]
 public class Timer : MonoBehaviour
 {
 	public float time { get; protected set; }

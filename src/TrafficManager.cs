@@ -13,7 +13,6 @@ using System.Collections.Generic;
 /// (against v3Left); lane centres are at +-0.5, +-1.5, ...; cars on lanes below 0 come
 /// the other way.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Traffic/Traffic Manager")]
 public class TrafficManager : MonoBehaviour
 {
 	public float laneWidth = 3.5f;

@@ -5,7 +5,6 @@ using UnitySteer.Helpers;
 /// Radar of a steering AI in traffic. The AIs steer only along their lane and inside the road,
 /// so it senses nothing.
 /// </summary>
-[AddComponentMenu("Crazy Cars/AI/Traffic Radar")]
 public class TrafficRadar : MonoBehaviour, IRadar
 {
 }

@@ -3,7 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Klaxon of a traffic car, played from its AudioSource.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Traffic/Traffic SFX")]
 public class TrafficSFX : MonoBehaviour
 {
 	public AudioClip klaxon;

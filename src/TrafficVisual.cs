@@ -5,7 +5,6 @@ using UnitySteer.Helpers;
 /// The physical, visible body of a traffic car or AI, hung by a joint on its logic vehicle.
 /// Spins and steers its wheels and switches its head and tail lights.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Traffic/Traffic Visual")]
 public class TrafficVisual : MonoBehaviour
 {
 	public Transform[] frontWheels;

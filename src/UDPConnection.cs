@@ -15,7 +15,6 @@ using UnityEngine;
 /// datagrams, polled each frame without blocking: the host relays what a client sends to the other
 /// clients, and hands every message to NetRcpMsg.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Network/UDP Connection")]
 public class UDPConnection : MonoBehaviour
 {
 	public const string DEFAULT_HOST = "127.0.0.1";

@@ -6,7 +6,6 @@ using UnitySteer.Helpers;
 /// widths from the centre line, positive on the player's side), Position.z the global path
 /// index of the car, with fraction.
 /// </summary>
-[AddComponentMenu("Crazy Cars/AI/Vehicle Adapter")]
 public class VehicleAdapter : MonoBehaviour, IVehicle
 {
 	private float m_fPathIndex = -1f;

@@ -4,7 +4,6 @@ using UnityEngine;
 /// Anti-roll bar between the left and right wheels of an axle: pushes the more compressed side
 /// up and the other down, in proportion to the difference of their suspension extensions.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Car/Anti Roll Bar")]
 public class lwCar_AntiRollBar : MonoBehaviour
 {
 	public lwCar_Wheel WheelL;

@@ -9,7 +9,6 @@ using UnityEngine;
 /// The anti-roll bars of both axles are made here when the prefab has none.
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
-[AddComponentMenu("Crazy Cars/Car/Control")]
 public class lwCar_Control : MonoBehaviour
 {
 	public lwCar_Wheel WheelFL;

@@ -5,7 +5,6 @@ using System.Collections;
 /// A car's paint and sticker: the body renderers take the colour, the sticker renderer the sticker
 /// texture. Menu cars show the choice saved for the selected car; race cars are set from outside.
 /// </summary>
-[AddComponentMenu ("Crazy Cars/Car/Custom")]
 public class lwCar_Custom : MonoBehaviour
 {
 	public Renderer[]	BodyRenderers;

@@ -4,7 +4,6 @@ using UnityEngine;
 /// Per-race statistics of the player's car: cash earned per activity (Stats keys), the longest
 /// single drift, crashes and police escapes.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Car/Stats")]
 public class lwCar_Stats : MonoBehaviour
 {
 	private float[] m_Stats = new float[(int)Stats.nRewardCount + 1];

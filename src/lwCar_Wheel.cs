@@ -4,7 +4,6 @@ using UnityEngine;
 /// One wheel of a car, on the GameObject of its WheelCollider. Gives the collider and how far the
 /// suspension hangs: 0 fully compressed, 1 fully extended or off the ground.
 /// </summary>
-[AddComponentMenu("Crazy Cars/Car/Wheel")]
 public class lwCar_Wheel : MonoBehaviour
 {
 	public WheelCollider wheelCollider;

@@ -18,8 +18,9 @@ public static class Program
 			else if (args[i] == "--data") data = args[i + 1];
 		}
 		Directory.CreateDirectory(data);
-		EngineHost.Start(new GameBuild(), data, System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"));
-		if (level != null) Application.LoadLevel(level);
+		GameBuild build = new GameBuild();
+		if (level != null && Array.IndexOf(build.Levels, level) < 0) Console.WriteLine("? no level named " + level);
+		EngineHost.Start(build, data, System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"), level);
 
 		string line;
 		while (!EngineHost.HasQuit && (line = Console.ReadLine()) != null)
@@ -89,5 +90,6 @@ public static class Program
 			UISlider slider = go.GetComponent<UISlider>();
 			if (slider != null && slider.renderer.enabled) Console.WriteLine(Path(go) + ": slider " + slider.Value.ToString("0.00", CultureInfo.InvariantCulture));
 		}
+		foreach (string label in GUI.LastFrameButtons) Console.WriteLine("gui: " + label);
 	}
 }

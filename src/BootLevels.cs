@@ -2,10 +2,16 @@ using UnityEngine;
 
 /// <summary>
 /// What the scene files of the boot levels hold: the intro video, the logos, the trailer and the
-/// loading screen, in their plainest form (blank movies, no art).
+/// loading screen, in their plainest form (blank movies, no art); and the debug level of the memory
+/// tracker.
 /// </summary>
 public static class BootLevels
 {
+	/// <summary>
+	/// The length of the blank intro and trailer movies, in seconds.
+	/// </summary>
+	const float MOVIE_SECONDS = 3.0f;
+
 	/// <summary>
 	/// The main camera with the audio listener and its two sources (ambiance, then SFX), as every
 	/// level has it.
@@ -27,6 +33,7 @@ public static class BootLevels
 		GameObject video = new GameObject("VideoPlayer");
 		VideoPlayer player = video.AddComponent<VideoPlayer>();
 		player.m_video = new MovieTexture();
+		player.m_video.duration = MOVIE_SECONDS;
 		player.m_sound = video.AddComponent<AudioSource>();
 		player.m_sound.clip = new AudioClip();
 	}
@@ -44,6 +51,7 @@ public static class BootLevels
 		GameObject video = new GameObject("VideoPlayerTrailer");
 		VideoPlayerTrailer player = video.AddComponent<VideoPlayerTrailer>();
 		player.m_video = new MovieTexture();
+		player.m_video.duration = MOVIE_SECONDS;
 		player.m_sound = video.AddComponent<AudioSource>();
 		player.m_sound.clip = new AudioClip();
 	}
@@ -66,6 +74,12 @@ public static class BootLevels
 		text.AddComponent<TranslationScript>();
 
 		AddChild(screen, "Fader").AddComponent<PackedSprite>();
+	}
+
+	public static void BuildMemoryTracker()
+	{
+		AddCamera();
+		new GameObject("MemoryTrackerControl").AddComponent<MemoryTrackerControl>();
 	}
 
 	public static GameObject AddChild(GameObject parent, string sName)

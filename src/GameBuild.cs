@@ -15,7 +15,7 @@ public class GameBuild : IGameBuild
 
 	public string[] Levels
 	{
-		get { return new string[] { "Intro", "Logos", "VideoPCTrailer", "Loading", "menu", "Race" }; }
+		get { return new string[] { "Intro", "Logos", "VideoPCTrailer", "Loading", "menu", "Race", "MemoryTracker" }; }
 	}
 
 	public void BuildLevel(string sLevelName)
@@ -28,6 +28,7 @@ public class GameBuild : IGameBuild
 		case "Loading": BootLevels.BuildLoading(); break;
 		case "menu": MenuLevel.Build(); break;
 		case "Race": RaceLevel.Build(); break;
+		case "MemoryTracker": BootLevels.BuildMemoryTracker(); break;
 		}
 	}
 

@@ -6,15 +6,41 @@ using Xunit;
 public class BootTests
 {
 	[Fact]
-	public void Level0PlaysTheIntroThenAsksForLogos()
+	public void TheIntroPlaysToItsEndAndAClickSkipsTheTrailer()
 	{
 		using(GameRunner game = new GameRunner())
 		{
 			game.Start();
 			Assert.Equal("Intro", Application.loadedLevelName);
-			Assert.NotNull(Object.FindObjectOfType(typeof(VideoPlayer)));
+			game.Seconds(2.5f);
+			Assert.Equal("Intro", Application.loadedLevelName);
+			game.RunUntilLevel("VideoPCTrailer", 1);
+			game.Frames(2);
+			Input.SimulateMouseClick();
+			game.Frames(2);
+			Assert.Equal("Loading", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void TheMemoryTrackerLevelListsNewObjectsThenGoesToTheMenu()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			game.Start("MemoryTracker");
+			game.Frames(3);
+			Assert.Contains("MemoryTracker compare", GUI.LastFrameButtons);
+			GUI.SimulatePress("MemoryTracker snapshot");
 			game.Frames(1);
-			Assert.Equal("Logos", Application.loadedLevelName);
+			new GameObject("MadeAfterTheSnapshot");
+			string sFile = "MemStats_00.txt";
+			File.Delete(sFile);
+			GUI.SimulatePress("MemoryTracker compare");
+			game.Frames(1);
+			Assert.Contains("--> MadeAfterTheSnapshot", File.ReadAllText(sFile));
+			File.Delete(sFile);
+			GUI.SimulatePress("ProceedToLoading");
+			game.RunUntilLevel("menu");
 		}
 	}
 

@@ -20,9 +20,9 @@ public sealed class GameRunner : IDisposable
 		Directory.CreateDirectory(DataPath);
 	}
 
-	public void Start()
+	public void Start(string sFirstLevel = null)
 	{
-		EngineHost.Start(new GameBuild(), DataPath, Path.Combine(AppContext.BaseDirectory, "Resources"));
+		EngineHost.Start(new GameBuild(), DataPath, Path.Combine(AppContext.BaseDirectory, "Resources"), sFirstLevel);
 	}
 
 	/// <summary>

@@ -100,7 +100,7 @@ public class MultiTests
 			game.Seconds(1);
 			Assert.Contains("Waiting for players...", game.Texts());
 
-			Assert.Contains("== level menu", peer.Step("seconds 4", "click Solo", "seconds 1.5", "click Multi", "seconds 1.5", "click Join", "seconds 0.5"));
+			Assert.Contains("== level menu", peer.Step("seconds 8", "click Solo", "seconds 1.5", "click Multi", "seconds 1.5", "click Join", "seconds 0.5"));
 
 			// Both run half a second in turn until the race is over on both.
 			GameContext context = GameSingleton.Instance.context;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop and scene management (UnityEngine), written for this game's scripts.
-// The host and the tests drive it: Start loads level 0, RunFrame runs one frame of 1/60 s.
+// The host and the tests drive it: Start loads level 0 (or the level named), RunFrame runs one frame of 1/60 s.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ namespace UnityEngine
         class InvokeEntry { public MonoBehaviour mb; public string name; public double time; public float repeat; }
 
         // ================= public contract =================
-        public static void Start(IGameBuild build, string dataPath, string resourcesPath)
+        public static void Start(IGameBuild build, string dataPath, string resourcesPath, string firstLevel = null)
         {
             // Scene objects of an earlier run count as destroyed (game statics that still hold them see null).
             if (s_build != null)
@@ -61,7 +61,7 @@ namespace UnityEngine
             PlayerPrefs.Load();
             FindHooks();
             foreach (var reset in s_resets) reset();
-            if (build.Levels != null && build.Levels.Length > 0) LoadLevelNow(0, false);
+            if (build.Levels != null && build.Levels.Length > 0) LoadLevelNow(Math.Max(0, Array.IndexOf(build.Levels, firstLevel)), false);
         }
 
         public static void RunFrame()

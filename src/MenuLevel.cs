@@ -185,7 +185,7 @@ public static class MenuLevel
 			out xSlide.m_BGTopBarRight, out xSlide.m_LeftButton, out xSlide.m_RightButton);
 		xSlide.m_HiddenRaceRoot = BootLevels.AddChild(bar, "HiddenRaceRoot").transform;
 
-		int nTrackCount = AssetHolder.get().GetTrackCount();
+		int nTrackCount = ((AssetHolder)Resources.Load("AssetHolder", typeof(AssetHolder))).GetTrackCount();
 		xSlide.m_RaceSlotArray = new Transform[nTrackCount];
 		xSlide.m_RaceButtonArray = new RaceButton[nTrackCount];
 		topBar.m_RaceButtonArray = new UIButton[nTrackCount];

@@ -47,10 +47,11 @@ public static class Program
 					break;
 				case "gui": GUI.SimulatePress(arg); EngineHost.RunFrame(); break;
 				case "screen": PrintScreen(); break;
-				case "quit": return 0;
+				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("? unknown command: " + words[0]); break;
 			}
 		}
+		EngineHost.Shutdown();
 		return 0;
 	}
 

@@ -393,11 +393,18 @@ public class Hud : MonoBehaviour
 		int nPlayerRank = ranking[0];
 		int nCarCount = ranking.Count;
 
-		// Car number of each finishing slot (1 is the player).
+		// Car number of each finishing slot (1 is the player); in multi, the network id + 1, the
+		// same on every player's screen.
+		GameContext context = GameSingleton.Instance.context;
 		int[] playerOrder = new int[nCarCount];
 		for (int nId = 0; nId < nCarCount; ++nId)
 		{
-			playerOrder[ranking[nId] - 1] = nId + 1;
+			int nNumber = nId;
+			if (context.raceMode == RaceMode.Multi)
+			{
+				nNumber = (nId == 0) ? context.nNetPlayerId : context.others[nId - 1].nId;
+			}
+			playerOrder[ranking[nId] - 1] = nNumber + 1;
 		}
 
 		BindEndButtons();

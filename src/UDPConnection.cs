@@ -11,19 +11,24 @@ using UnityEngine;
 /// 127.0.0.1) and the port of "NetPort" (default 25000) and is player 0; Join sends "HELLO" there
 /// and gets "WELCOME id". When a player has joined, the host sends "LOAD race" and both go to the
 /// Loading scene; each one there sends "LOADED id", and once every player is in Loading each one
-/// calls LevelLoader.NetworkLoadLevel. "BYE" tells of a player who left. Messages are short text
-/// datagrams, polled each frame without blocking: the host relays what a client sends to the other
-/// clients, and hands every message to NetRcpMsg.
+/// calls LevelLoader.NetworkLoadLevel. The host takes a "HELLO" only while it waits in the menu.
+/// "BYE" from a known player tells that it left, and so does a player silent for SILENCE_TIMEOUT
+/// seconds of a race (each car sends its place every frame). Messages are short text datagrams,
+/// polled each frame without blocking: the host relays what a client sends to the other clients,
+/// and hands every message to NetRcpMsg.
 /// </summary>
 public class UDPConnection : MonoBehaviour
 {
 	public const string DEFAULT_HOST = "127.0.0.1";
 	public const int DEFAULT_PORT = 25000;
 	public const int MAX_PLAYERS = 4;
+	public const float SILENCE_TIMEOUT = 5f;
 
 	private UdpClient m_Client;
 	private IPEndPoint m_HostEndPoint;
 	private List<IPEndPoint> m_Peers = new List<IPEndPoint>();
+	// When each other player (the host, for a client) was last heard from.
+	private Dictionary<IPEndPoint, float> m_HeardTime = new Dictionary<IPEndPoint, float>();
 
 	// The race load: waiting in Loading for the other players' "LOADED".
 	private bool m_bLoading;
@@ -68,7 +73,8 @@ public class UDPConnection : MonoBehaviour
 	{
 		Disconnect();
 		m_HostEndPoint = new IPEndPoint(Address, Port);
-		m_Client = new UdpClient(new IPEndPoint(m_HostEndPoint.Address, 0));
+		m_Client = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
+		m_HeardTime[m_HostEndPoint] = Time.realtimeSinceStartup;
 		IsHost = false;
 		Network.isClient = true;
 		SendTo("HELLO", m_HostEndPoint);
@@ -90,6 +96,7 @@ public class UDPConnection : MonoBehaviour
 			m_Client = null;
 		}
 		m_Peers.Clear();
+		m_HeardTime.Clear();
 		m_HostEndPoint = null;
 		IsHost = false;
 		IsConnected = false;
@@ -151,6 +158,22 @@ public class UDPConnection : MonoBehaviour
 			Receive(Encoding.UTF8.GetString(data), from);
 		}
 
+		// Out of a race the players are only counted as heard; in a race a silent one is gone.
+		GameState gameState = GameSingleton.Instance.gameState;
+		bool bRacing = gameState != null && gameState.phase == GameState.Phase.Racing;
+		foreach (IPEndPoint peer in new List<IPEndPoint>(m_HeardTime.Keys))
+		{
+			if (!bRacing)
+			{
+				m_HeardTime[peer] = Time.realtimeSinceStartup;
+			}
+			else if (Time.realtimeSinceStartup - m_HeardTime[peer] > SILENCE_TIMEOUT)
+			{
+				Left(peer);
+				break;
+			}
+		}
+
 		if (m_bLoading && Application.loadedLevelName == "Loading")
 		{
 			GameContext context = GameSingleton.Instance.context;
@@ -191,6 +214,16 @@ public class UDPConnection : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A player left: for the host, one of its clients; for a client, the host.
+	/// </summary>
+	private void Left(IPEndPoint peer)
+	{
+		m_HeardTime.Remove(peer);
+		m_Peers.Remove(peer);
+		Disconnected(IsHost ? "OnPlayerDisconnected" : "OnDisconnectedFromServer");
+	}
+
 	private void Receive(string sMessage, IPEndPoint from)
 	{
 		GameContext context = GameSingleton.Instance.context;
@@ -198,14 +231,28 @@ public class UDPConnection : MonoBehaviour
 		{
 			GameContext.NetDebugLog = "recv " + sMessage;
 		}
+		bool bKnown = m_HeardTime.ContainsKey(from);
+		if (bKnown)
+		{
+			m_HeardTime[from] = Time.realtimeSinceStartup;
+		}
+		if (sMessage == "BYE")
+		{
+			if (bKnown)
+			{
+				Left(from);
+			}
+			return;
+		}
 
 		if (IsHost)
 		{
 			if (sMessage == "HELLO")
 			{
-				if (!m_Peers.Contains(from) && m_Peers.Count < MAX_PLAYERS - 1)
+				if (Application.loadedLevelName == "menu" && !m_Peers.Contains(from) && m_Peers.Count < MAX_PLAYERS - 1)
 				{
 					m_Peers.Add(from);
+					m_HeardTime[from] = Time.realtimeSinceStartup;
 					SendTo("WELCOME " + m_Peers.Count, from);
 					SetPlayerCount(context, m_Peers.Count + 1);
 					Send("PLAYERS " + (m_Peers.Count + 1));
@@ -213,12 +260,6 @@ public class UDPConnection : MonoBehaviour
 					Send("LOAD " + context.selectedRace);
 					LoadRace(context);
 				}
-				return;
-			}
-			if (sMessage == "BYE")
-			{
-				m_Peers.Remove(from);
-				Disconnected("OnPlayerDisconnected");
 				return;
 			}
 			// Relay a client's message to the other clients.
@@ -248,11 +289,6 @@ public class UDPConnection : MonoBehaviour
 			{
 				context.selectedRace = int.Parse(words[1]);
 				LoadRace(context);
-				return;
-			}
-			if (words[0] == "BYE")
-			{
-				Disconnected("OnDisconnectedFromServer");
 				return;
 			}
 		}

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -61,6 +64,16 @@ public class MultiTests
 			throw new TimeoutException("the other player did not answer");
 		}
 
+		/// <summary>
+		/// Ends the program as a player does.
+		/// </summary>
+		public void Quit()
+		{
+			m_process.StandardInput.WriteLine("quit");
+			m_process.StandardInput.Flush();
+			Assert.True(m_process.WaitForExit(10000), "the other player did not quit");
+		}
+
 		public void Dispose()
 		{
 			try
@@ -83,7 +96,7 @@ public class MultiTests
 	}
 
 	[Fact]
-	public void HostAndJoinedPlayerRaceEachOtherAndGoBackToTheMenu()
+	public void HostAndJoinedPlayerRaceEachOtherAndGoBackToTheMenuOrWhenOneLeaves()
 	{
 		using(GameRunner game = new GameRunner())
 		using(Peer peer = new Peer())
@@ -135,11 +148,42 @@ public class MultiTests
 
 			for(int i = 0; i < 10 * 60 && !UIInput.TakesInput(game.Find("EndMenuButton")); ++i)
 				game.Frames(1);
+			// Each player is named by its network id on both screens.
+			foreach(string sName in new[] { "EndBoxPanel/Ranking/Name1", "EndBoxPanel/Ranking/Name2" })
+				Assert.Contains(Program.Path(game.Find(sName)) + ": " + game.Find(sName).GetComponent<SpriteText>().PlainText, peerScreen);
 			game.Tap("EndMenuButton");
 			game.RunUntilLevel("menu");
 			Assert.Contains("== level menu", peer.Step("seconds 3", "click EndMenuButton", "seconds 3"));
 			Assert.Null(context.NetworkPrefabInstance);
 			Assert.False(Network.isServer);
+
+			// A second race: a stranger's HELLO and BYE change nothing, then the joined player quits.
+			Go(game, "Host");
+			game.Tap("Race0/InvisibleButton");
+			game.Tap("Race0/InvisibleButton");
+			peer.Step("click Join", "seconds 0.5");
+			for(int i = 0; i < 60; ++i)
+			{
+				game.Seconds(0.5f);
+				peer.Step("seconds 0.5");
+				GameState race = GameSingleton.Instance.gameState;
+				if(race != null && race.phase == GameState.Phase.Racing)
+					break;
+			}
+			using(UdpClient stranger = new UdpClient(0))
+			{
+				foreach(string sMessage in new[] { "HELLO", "BYE" })
+					stranger.Send(Encoding.UTF8.GetBytes(sMessage), sMessage.Length, new IPEndPoint(UDPConnection.Address, PORT));
+				game.Seconds(1);
+				Assert.Equal(0, stranger.Available);
+			}
+			Assert.Equal(GameState.Phase.Racing, GameSingleton.Instance.gameState.phase);
+			peer.Quit();
+			for(int i = 0; i < 60 && !game.Texts().Contains("Connection lost"); ++i)
+				game.Frames(1);
+			Assert.Contains("Connection lost", game.Texts());
+			game.RunUntilLevel("menu");
+			Assert.Null(context.NetworkPrefabInstance);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

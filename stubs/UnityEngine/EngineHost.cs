@@ -529,6 +529,15 @@ namespace UnityEngine
 
         internal static void Quit() => s_quit = true;
 
+        // The player's exit: every scene object is destroyed (OnDestroy runs), as when a Unity player quits.
+        public static void Shutdown()
+        {
+            s_quit = true;
+            foreach (var go in s_gos.ToArray())
+                if (!go.m_destroyed && !go.m_isAsset && go.transform.m_parent == null) DestroyGameObject(go);
+            Compact();
+        }
+
         static void FindHooks()
         {
             var asm = typeof(EngineHost).Assembly;

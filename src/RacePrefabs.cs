@@ -96,8 +96,8 @@ public static class RacePrefabs
 	/// <summary>
 	/// The car the player drives: a body on four ray-cast wheels with the gameplay, control,
 	/// upgrades, effects, stats and custom scripts; the camera anchors; the fairing capsules that
-	/// hit walls and cars; a larger trigger that counts the cars dodged; sparks, boost exhausts and
-	/// head lights.
+	/// hit walls and cars; a larger trigger that counts the cars dodged; sparks, boost exhausts, drift
+	/// smoke and head lights.
 	/// </summary>
 	public static GameObject CreatePlayableCar(int nCar)
 	{
@@ -160,6 +160,9 @@ public static class RacePrefabs
 			fx.m_RightBoostExhaust = AddPart(visual, "BoostExhaustR", new Vector3(0.4f, 0.1f, -2.2f)).transform;
 			fx.m_LeftBoostParticles = AddChild(visual, "BoostParticlesL", new Vector3(-0.4f, 0.1f, -2.3f)).AddComponent<ParticleEmitter>();
 			fx.m_RightBoostParticles = AddChild(visual, "BoostParticlesR", new Vector3(0.4f, 0.1f, -2.3f)).AddComponent<ParticleEmitter>();
+			GameObject smoke = AddChild(car, "DriftSmoke", new Vector3(0f, 0.1f, -1.8f));
+			fx.driftSmokeParticles = smoke.AddComponent<ParticleEmitter>();
+			smoke.AddComponent<ParticleRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Alpha Blended"));
 			fx.leftLight = AddLight(car, "HeadLightL", -0.6f);
 			fx.rightLight = AddLight(car, "HeadLightR", 0.6f);
 
@@ -344,7 +347,9 @@ public static class RacePrefabs
 			camera.AddComponent<ContrastStretchEffect>();
 			camera.AddComponent<BloomAndLensFlares>();
 			camera.AddComponent<CamSmoothFollow>();
-			camera.AddComponent<CZCamera>();
+			// The top-down view puts the camera 22 × 60 / FOV away and 15 up, so the FOV stays
+			// under 88°.
+			camera.AddComponent<CZCamera>().highSpeedFOV = 85f;
 			return camera;
 		}
 	}

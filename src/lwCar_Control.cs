@@ -5,7 +5,8 @@ using UnityEngine;
 /// motor torque (motorForceFactor m/s² at full throttle, spread over the four wheels) or, when
 /// reversing the throttle while rolling forward, into brake torque (brakeForceFactor); steers the
 /// front wheels by SteeringAxis × steerMax; sets the sideways grip of the front and rear wheels;
-/// and applies air drag, reduced while the car flies (m_bReduceFlyDrag).
+/// and applies air drag, reduced while the car flies (m_bReduceFlyDrag). Below launchSpeed any
+/// throttle gives the full motor force, so that a part-pressed pedal pulls away.
 /// The anti-roll bars of both axles are made here when the prefab has none.
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
@@ -35,6 +36,7 @@ public class lwCar_Control : MonoBehaviour
 
 	public float brakeScale = 3f;
 	public float reverseMaxSpeed = 10f;
+	public float launchSpeed = 1f;
 	public float airDrag = 0.0004f;
 	public float flyDragRatio = 0.25f;
 	public float espYawDamping = 4f;
@@ -86,7 +88,9 @@ public class lwCar_Control : MonoBehaviour
 		float fBrake = 0f;
 		if (fThrottle > 0f)
 		{
-			fMotor = fThrottle * motorForceFactor;
+			// A grounded car slower than 0.1 m/s is held in place each step (lwCar_Gameplay), so
+			// pulling away takes the full force; once rolling, the force follows the pedal.
+			fMotor = (fForwardSpeed < launchSpeed ? 1f : fThrottle) * motorForceFactor;
 		}
 		else if (fThrottle < 0f)
 		{

@@ -3,7 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// A car's paint and sticker: the body renderers take the colour, the sticker renderer the sticker
-/// texture. Menu cars show the choice saved for the selected car; race cars are set from outside.
+/// texture. Menu cars show the choice saved for the selected car, and so does the player's race
+/// car from its start; the AIs' and the ghosts' cars are set from outside.
 /// </summary>
 public class lwCar_Custom : MonoBehaviour
 {
@@ -13,6 +14,14 @@ public class lwCar_Custom : MonoBehaviour
 	public float		m_fBlinkPeriod = 0.1f;
 
 	private bool		m_bBlinking = false;
+
+	void Start()
+	{
+		if(GetComponent<lwCar_Gameplay>() != null)
+		{
+			UpdateCustom();
+		}
+	}
 
 	/// <summary>
 	/// Applies the colour and sticker saved for the selected car.
@@ -46,11 +55,11 @@ public class lwCar_Custom : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Blinks the car's renderers until StopRespawnBlink, then leaves them shown.
+	/// Blinks the car's shown renderers until StopRespawnBlink, then leaves them shown.
 	/// </summary>
 	public IEnumerator RespawnBlink()
 	{
-		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		Renderer[] renderers = System.Array.FindAll(GetComponentsInChildren<Renderer>(), r => r.enabled);
 		m_bBlinking = true;
 		bool bShown = true;
 		while(m_bBlinking)

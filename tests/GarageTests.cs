@@ -131,7 +131,7 @@ public class GarageTests
 	}
 
 	[Fact]
-	public void BuyAStickerThenPutItOn()
+	public void BuyAStickerThenPutItOnAndRaceWithItAndThePaint()
 	{
 		using(GameRunner game = new GameRunner())
 		{
@@ -156,6 +156,28 @@ public class GarageTests
 			EnterGarage(game);
 			Assert.Equal(0, Context.GetEquipedSticker(0));
 			Assert.Contains("$800", game.Texts());
+
+			// The race car wears the paint and the sticker; the AIs keep their own.
+			OpenBar(game, "Paintings");
+			game.Tap("ColorBlue/InvisibleButton");
+			game.Tap("MenuGarage/BackTitle");
+			game.Seconds(1.5f);
+			game.Tap("Solo");
+			game.Seconds(1.5f);
+			game.Tap("FreeRun");
+			game.Seconds(1.5f);
+			game.Tap("Race0/InvisibleButton");
+			game.Tap("Race0/InvisibleButton");
+			game.RunUntilLevel("Race");
+			game.Seconds(1);
+			GameState race = GameSingleton.Instance.gameState;
+			lwCar_Custom custom = race.playerObj.GetComponent<lwCar_Custom>();
+			Assert.Equal(Color.blue, custom.BodyRenderers[0].material.color);
+			Assert.True(custom.StickerRenderer.enabled);
+			Assert.Same(AssetHolder.get().GetStickerSet(0, 0).texture, custom.StickerRenderer.material.mainTexture);
+			lwCar_Custom aiCustom = race.AIs[0].Steering.visual.visualPrefab.GetComponent<lwCar_Custom>();
+			Assert.NotEqual(Color.blue, aiCustom.BodyRenderers[0].material.color);
+			Assert.False(aiCustom.StickerRenderer.enabled);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

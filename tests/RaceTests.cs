@@ -97,6 +97,50 @@ public class RaceTests
 		}
 	}
 
+	[Fact]
+	public void DriftingInFrontOfAnAISmokesItAndPaysTheSmokeCash()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			// Half throttle pulls away too.
+			GameState race = StartRace(game, "FreeRun", null, "Race0");
+			Input.SetAxis("Throttle", 0.5f);
+			for(int i = 0; i < 20 * 60 && race.phase != GameState.Phase.Racing; ++i)
+				game.Frames(1);
+			game.Seconds(3);
+			Assert.True(race.playerObj.GetComponent<lwCar_Gameplay>().speed > 5f);
+
+			// The car put a few metres in front of an AI, at its speed, then drifting from side to
+			// side until the AI has driven out of the smoke.
+			Transform ai = race.AIs[0].Steering.visual.transform;
+			Rigidbody car = race.playerObj.rigidbody;
+			car.position = car.transform.position = ai.position + 4f * ai.forward + 0.5f * ai.up;
+			car.rotation = car.transform.rotation = ai.rotation;
+			car.velocity = ai.rigidbody.velocity;
+			Input.SetAxis("Throttle", 0.6f);
+			Input.SetAxis("Drift", 1.0f);
+			for(int i = 0; i < 20 * 60 && !game.Texts().Any(t => t.StartsWith("SMOKE")); ++i)
+			{
+				Input.SetAxis("Steering", i % 90 < 45 ? 1.0f : -1.0f);
+				game.Frames(1);
+			}
+			lwCar_Stats stats = race.playerObj.GetComponent<lwCar_Stats>();
+			string sSmoke = "$" + Mathf.FloorToInt(stats.GetStats(Stats.Smoke));
+			Assert.NotEqual("$0", sSmoke);
+			Assert.Contains("SMOKE +" + sSmoke, game.Texts());
+
+			// The end box's Smoke line shows it.
+			Input.SetAxis("Drift", 0.0f);
+			Input.SetAxis("Steering", 0.0f);
+			Input.SetAxis("Throttle", 1.0f);
+			SpriteText smokeLine = game.Find("Texts/Smoke_sum").GetComponent<SpriteText>();
+			for(int i = 0; i < 120 * 60 && smokeLine.Text != sSmoke; ++i)
+				game.Frames(1);
+			Assert.Equal(sSmoke, smokeLine.Text);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
 	/// <summary>
 	/// A free run on Seaport (its segments hold a bonus truck and police roadblocks) until the
 	/// race starts, the throttle held.

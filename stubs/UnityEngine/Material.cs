@@ -17,12 +17,16 @@ namespace UnityEngine
             if (!s_Shaders.TryGetValue(name, out Shader s)) { s = new Shader { name = name }; s_Shaders[name] = s; }
             return s;
         }
+
+        // The properties that a built-in shader declares: all a main texture, the particle shaders a
+        // tint colour, the others a main colour.
+        internal bool HasProperty(string propertyName) =>
+            propertyName == "_MainTex" || propertyName == (name.StartsWith("Particles/") ? "_TintColor" : "_Color");
     }
 
     public class Material : Object
     {
         readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
         readonly Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
@@ -37,7 +41,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             foreach (var kv in source.m_Colors) m_Colors[kv.Key] = kv.Value;
-            foreach (var kv in source.m_Floats) m_Floats[kv.Key] = kv.Value;
             foreach (var kv in source.m_Textures) m_Textures[kv.Key] = kv.Value;
             foreach (var kv in source.m_Offsets) m_Offsets[kv.Key] = kv.Value;
             foreach (var kv in source.m_Scales) m_Scales[kv.Key] = kv.Value;
@@ -61,9 +64,6 @@ namespace UnityEngine
         public Texture GetTexture(string propertyName) => m_Textures.TryGetValue(propertyName, out Texture t) ? t : null;
         public void SetTexture(string propertyName, Texture texture) => m_Textures[propertyName] = texture;
 
-        // A shader's common properties, and whatever was set on this material.
-        public bool HasProperty(string propertyName) =>
-            propertyName == "_Color" || propertyName == "_MainTex" ||
-            m_Colors.ContainsKey(propertyName) || m_Floats.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName);
+        public bool HasProperty(string propertyName) => shader != null && shader.HasProperty(propertyName);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Renderer, MeshRenderer and TrailRenderer (UnityEngine), written for this game's scripts.
+// Stand-in for the Unity engine's Renderer, MeshRenderer, TrailRenderer and ParticleRenderer (UnityEngine), written for this game's scripts.
 // Plain holders: enabled and materials. A renderer makes its own copy of a material on first `.material` access.
 using System;
 
@@ -73,4 +73,6 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
 
     public class TrailRenderer : Renderer { }
+
+    public class ParticleRenderer : Renderer { }
 }

@@ -57,6 +57,8 @@ public class Hud : MonoBehaviour
 	private bool m_bGFXShown = false;
 	private GFX m_CurrentGFX = GFX.CRASH;
 	private float m_fRewardHideTime = -1f;
+	// Until then the line keeps the amounts of finished activities: running amounts don't replace them.
+	private float m_fFinalRewardHoldTime = -1f;
 	private float m_fRewardsTextHideTime = -1f;
 	private IList<string> m_RewardList;
 	private bool m_bLeaving = false;
@@ -116,6 +118,7 @@ public class Hud : MonoBehaviour
 		m_GFXText.Text = "";
 		m_GyroText.Text = "";
 		m_RewardText.Text = "";
+		m_fFinalRewardHoldTime = -1f;
 		m_RewardsText.Text = "";
 		m_PauseText.Text = "";
 		m_MessageText.Text = "";
@@ -230,7 +233,7 @@ public class Hud : MonoBehaviour
 	/// </summary>
 	public void ShowRewardMessage(Stats stat, int nCash, float fSize)
 	{
-		if (m_StopAllRewardMessages)
+		if (m_StopAllRewardMessages || Time.time < m_fFinalRewardHoldTime)
 		{
 			return;
 		}
@@ -247,8 +250,11 @@ public class Hud : MonoBehaviour
 		{
 			return;
 		}
-		m_RewardText.Text = GetStatName(stat) + " +$" + nCash;
-		m_fRewardHideTime = Time.time + m_fFinalRewardDuration;
+		// Under the last one still held, so that two activities ending together both show.
+		string sHeld = m_RewardText.Text;
+		string sLine = GetStatName(stat) + " +$" + nCash;
+		m_RewardText.Text = (Time.time < m_fFinalRewardHoldTime ? sHeld.Substring(sHeld.LastIndexOf('\n') + 1) + "\n" : "") + sLine;
+		m_fRewardHideTime = m_fFinalRewardHoldTime = Time.time + m_fFinalRewardDuration;
 	}
 
 	/// <summary>

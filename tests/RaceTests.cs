@@ -119,7 +119,7 @@ public class RaceTests
 			car.velocity = ai.rigidbody.velocity;
 			Input.SetAxis("Throttle", 0.6f);
 			Input.SetAxis("Drift", 1.0f);
-			for(int i = 0; i < 20 * 60 && !game.Texts().Any(t => t.StartsWith("SMOKE")); ++i)
+			for(int i = 0; i < 20 * 60 && !game.Texts().Any(t => t.Contains("SMOKE")); ++i)
 			{
 				Input.SetAxis("Steering", i % 90 < 45 ? 1.0f : -1.0f);
 				game.Frames(1);
@@ -127,7 +127,10 @@ public class RaceTests
 			lwCar_Stats stats = race.playerObj.GetComponent<lwCar_Stats>();
 			string sSmoke = "$" + Mathf.FloorToInt(stats.GetStats(Stats.Smoke));
 			Assert.NotEqual("$0", sSmoke);
-			Assert.Contains("SMOKE +" + sSmoke, game.Texts());
+			Assert.Contains(game.Texts(), t => t.EndsWith("SMOKE +" + sSmoke));
+			// It stays on the line when the drift ends with it.
+			game.Seconds(0.5f);
+			Assert.Contains(game.Texts(), t => t.Contains("SMOKE +" + sSmoke));
 
 			// The end box's Smoke line shows it.
 			Input.SetAxis("Drift", 0.0f);

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 /// <summary>
 /// The physical road around the player: one object per segment (a flat road mesh with a mesh
 /// collider on the "Road" layer, side walls with a mesh collider on the first layer of
-/// GameConfig.wallsLayerMask, a tunnel vault and obstacles when the segment has them), built for
-/// the segments from segmentsBehind before the player's segment to segmentsAhead after it and
-/// destroyed behind.
+/// GameConfig.wallsLayerMask, a tunnel vault with its occluder shell and obstacles when the segment
+/// has them), built for the segments from segmentsBehind before the player's segment to
+/// segmentsAhead after it and destroyed behind.
 /// It also tracks the player's path point and gives the spawn poses.
 /// </summary>
 public class DynamicRoad : MonoBehaviour
@@ -183,6 +183,11 @@ public class DynamicRoad : MonoBehaviour
 			tunnel.AddComponent<MeshFilter>();
 			tunnel.AddComponent<MeshRenderer>();
 			tunnel.AddComponent<RoadTunnel>().GenerateTunnelGeom(points, tunnelHeight, 6, true);
+			GameObject tunnelOcc = new GameObject("Tunnel_Occ");
+			tunnelOcc.transform.parent = road.transform;
+			tunnelOcc.AddComponent<MeshFilter>();
+			tunnelOcc.AddComponent<MeshRenderer>();
+			tunnelOcc.AddComponent<RoadTunnelOccluder>().GenerateTunnelOccGeom(points, tunnelHeight, true);
 		}
 
 		if (data.obstacle)

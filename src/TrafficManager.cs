@@ -309,7 +309,8 @@ public class TrafficManager : MonoBehaviour
 	/// <summary>
 	/// Puts a car on the road at a global path index, on a random lane of a random direction
 	/// (weighed by the segment's forward and backward densities). It stays parked when the place
-	/// is past the end of the road, has no traffic, or the car is still in a cut scene.
+	/// is past the end of the road, has no traffic, the lane is an obstacle's, or the car is still
+	/// in a cut scene.
 	/// </summary>
 	private void Place(TrafficInstance instance, float fGlobalIndex)
 	{
@@ -327,7 +328,26 @@ public class TrafficManager : MonoBehaviour
 		float fSign = Random.value < fForward ? 1f : -1f;
 		int nLanes = LaneCount(m_path.GetPathPoint(Mathf.RoundToInt(fGlobalIndex)));
 		float fLane = fSign * (Random.Range(0, nLanes) + 0.5f);
+		if (IsLaneBlocked(fGlobalIndex, fLane))
+		{
+			Park(instance);
+			return;
+		}
 		PlaceOnLane(instance, fGlobalIndex, fLane, trafficSpeed * Random.Range(0.8f, 1.2f));
+	}
+
+	// The lanes of an obstacle (from laneIndex, laneOccupiedCount lanes wide) take no traffic in its
+	// segment and the segments on either side, which the cars would drive into.
+	private bool IsLaneBlocked(float fGlobalIndex, float fLane)
+	{
+		int nSegment = m_path.GetSegmentIndexAt(fGlobalIndex);
+		for (int s = Mathf.Max(0, nSegment - 1); s <= Mathf.Min(nSegment + 1, m_path.pathService.SegmentCount - 1); ++s)
+		{
+			SegmentData segment = m_path.pathService.GetSegmentData(s);
+			if (segment.obstacle && fLane > segment.laneIndex && fLane < segment.laneIndex + Mathf.Max(1, segment.laneOccupiedCount))
+				return true;
+		}
+		return false;
 	}
 
 	private void PlaceOnLane(TrafficInstance instance, float fGlobalIndex, float fLane, float fSpeed)

@@ -33,6 +33,29 @@ public class RaceTests
 		return GameSingleton.Instance.gameState;
 	}
 
+	/// <summary>
+	/// One frame of a driver who holds the throttle and steers along the road on its left edge,
+	/// clear of the traffic lanes, once past the start grid; with the boost, he brakes into the
+	/// bends.
+	/// </summary>
+	static void Drive(GameState race, bool bBoost)
+	{
+		DynamicRoad road = GameSingleton.Instance.dynamicRoad;
+		NeverEndingPath path = GameSingleton.Instance.pathAdapter;
+		Transform car = race.playerObj.transform;
+		float fSpeed = race.playerObj.rigidbody.velocity.magnitude;
+		PathPoint p = road.PlayerPathPoint;
+		int nIndex = Mathf.RoundToInt(road.PlayerPathIndex);
+		float fLeft = Vector3.Dot(car.position - p.v3Position, p.v3Left);
+		float fWantedLeft = nIndex < 60 ? 0f : 7.5f;
+		Vector3 v3Ahead = car.InverseTransformDirection(path.GetPathPoint(nIndex + 2).v3Tangent);
+		float fSteering = 2f * (Mathf.Atan2(v3Ahead.x, v3Ahead.z) - Mathf.Clamp(0.1f * (fWantedLeft - fLeft), -0.3f, 0.3f));
+		Input.SetAxis("Steering", Mathf.Clamp(fSteering, -1f, 1f) * Mathf.Clamp01(fSpeed / 25f));
+		bool bBend = Vector3.Dot(p.v3Tangent, path.GetPathPoint(nIndex + 40).v3Tangent) < 0.996f;
+		Input.SetAxis("Boost", bBoost && !bBend && fLeft > 6f ? 1f : 0f);
+		Input.SetAxis("Throttle", bBend && fSpeed > 60f ? -1f : 1f);
+	}
+
 	[Fact]
 	public void FreeRunWithTheThrottleHeldFinishesAndSavesTheBestTime()
 	{
@@ -41,9 +64,11 @@ public class RaceTests
 			GameState race = StartRace(game, "FreeRun", null, "Race0");
 			Assert.NotNull(race);
 
-			Input.SetAxis("Throttle", 1.0f);
 			for(int i = 0; i < 120 * 60 && race.phase != GameState.Phase.EndOfRace; ++i)
+			{
+				Drive(race, false);
 				game.Frames(1);
+			}
 			Assert.Equal(GameState.Phase.EndOfRace, race.phase);
 			Assert.True(race.Arrived[0]);
 			int nRank = race.Ranking[0];
@@ -75,10 +100,11 @@ public class RaceTests
 		{
 			GameState race = StartRace(game, "Career", "Cup-1", "Race0");
 
-			Input.SetAxis("Throttle", 1.0f);
-			Input.SetAxis("Boost", 1.0f);
 			for(int i = 0; i < 120 * 60 && race.phase != GameState.Phase.EndOfRace; ++i)
+			{
+				Drive(race, true);
 				game.Frames(1);
+			}
 			Assert.Equal(1, race.Ranking[0]);
 			// The new stars bring rewards: the rewards button comes first, then the end menu.
 			for(int i = 0; i < 20 * 60 && !UIInput.TakesInput(game.Find("RewardsButton")); ++i)
@@ -98,12 +124,11 @@ public class RaceTests
 	}
 
 	/// <summary>
-	/// A free run on Seaport (its segments hold a bonus truck and police roadblocks) until the
-	/// race starts, the throttle held.
+	/// A free run until the race starts, the throttle held.
 	/// </summary>
-	static GameState StartSeaport(GameRunner game)
+	static GameState StartRacing(GameRunner game, string sRace)
 	{
-		GameState race = StartRace(game, "FreeRun", null, "Race1");
+		GameState race = StartRace(game, "FreeRun", null, sRace);
 		Input.SetAxis("Throttle", 1.0f);
 		for(int i = 0; i < 20 * 60 && race.phase != GameState.Phase.Racing; ++i)
 			game.Frames(1);
@@ -115,7 +140,8 @@ public class RaceTests
 	{
 		using(GameRunner game = new GameRunner())
 		{
-			GameState race = StartSeaport(game);
+			// Seaport: its first segments hold a bonus truck and police roadblocks.
+			GameState race = StartRacing(game, "Race1");
 			race.isPoliceCalled = true;
 			game.Frames(2);
 			Assert.Contains("POLICE!", game.Texts());
@@ -147,7 +173,8 @@ public class RaceTests
 	{
 		using(GameRunner game = new GameRunner())
 		{
-			GameState race = StartSeaport(game);
+			// Seaport: its first segments hold a bonus truck and police roadblocks.
+			GameState race = StartRacing(game, "Race1");
 			GameObject truck = EngineHost.SceneObjects().Single(go => go.active && go.GetComponentsInChildren<BonusTruckTrigger>().Length == 3);
 
 			// The car put on the truck's lane a few metres behind it, a little faster.
@@ -158,6 +185,51 @@ public class RaceTests
 			game.Seconds(2);
 			Assert.Equal(GameSingleton.Instance.config.truckCash, race.playerObj.GetComponent<lwCar_Stats>().GetStats(Stats.Truck));
 			Assert.Contains(game.Texts(), t => t.StartsWith("BONUS TRUCK"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void FlyingOffACrestPaysTheJumpCash()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			// Country: a crest 320 m from the start.
+			GameState race = StartRacing(game, "Race4");
+			SaveData save = GameSingleton.Instance.context.GetSaveGame();
+			for(int i = 0; i < 30 * 60 && save.successData.fMaxAirDistance < 20f; ++i)
+			{
+				Drive(race, false);
+				game.Frames(1);
+			}
+			SuccessData success = save.successData;
+			Assert.True(success.fMaxAirDistance >= 20f);
+			Assert.Equal(success.fAirDistance * GameSingleton.Instance.config.jumpCashPerMeter, race.playerObj.GetComponent<lwCar_Stats>().GetStats(Stats.Jump), 2);
+			Assert.Contains(game.Texts(), t => t.StartsWith("JUMP +$"));
+			Assert.Contains("HUGE JUMP!", game.Texts());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void DrivingIntoAnObstacleCrashesTheCar()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			// City: an obstacle left of the centre line 260 m from the start.
+			GameState race = StartRacing(game, "Race2");
+			RoadObstacle obstacle = EngineHost.SceneObjects().Where(go => go.active)
+				.Select(go => go.GetComponent<RoadObstacle>()).First(o => o != null);
+
+			// The car put on the obstacle's lane a little way before it.
+			Rigidbody car = race.playerObj.rigidbody;
+			car.position = car.transform.position = obstacle.transform.position - 25f * obstacle.transform.forward;
+			car.rotation = car.transform.rotation = obstacle.transform.rotation;
+			car.velocity = 40f * obstacle.transform.forward;
+			game.Seconds(1);
+			Assert.True(race.playerObj.GetComponent<lwCar_Gameplay>().bUsedInCutScene);
+			Assert.NotEqual(0, race.playerObj.GetComponent<lwCar_Stats>().CrashCount);
+			Assert.Contains("CRASH!", game.Texts());
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

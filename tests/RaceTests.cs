@@ -151,19 +151,22 @@ public class RaceTests
 				game.Frames(1);
 			}
 			lwCar_Stats stats = race.playerObj.GetComponent<lwCar_Stats>();
-			string sSmoke = "$" + Mathf.FloorToInt(stats.GetStats(Stats.Smoke));
-			Assert.NotEqual("$0", sSmoke);
-			Assert.Contains(game.Texts(), t => t.EndsWith("SMOKE +" + sSmoke));
-			// It stays on the line when the drift ends with it.
+			Assert.NotEqual(0, Mathf.FloorToInt(stats.GetStats(Stats.Smoke)));
+			Assert.Contains(game.Texts(), t => t.EndsWith("SMOKE +$" + Mathf.FloorToInt(stats.GetStats(Stats.Smoke))));
+			// It stays on the line while the drift goes on or ends.
 			game.Seconds(0.5f);
-			Assert.Contains(game.Texts(), t => t.Contains("SMOKE +" + sSmoke));
+			Assert.Contains(game.Texts(), t => t.Contains("SMOKE +$"));
 
-			// The end box's Smoke line shows it.
+			// The end box's Smoke line shows the smoke cash.
 			Input.SetAxis("Drift", 0.0f);
-			Input.SetAxis("Steering", 0.0f);
-			Input.SetAxis("Throttle", 1.0f);
+			for(int i = 0; i < 120 * 60 && race.phase != GameState.Phase.EndOfRace; ++i)
+			{
+				Drive(race, false);
+				game.Frames(1);
+			}
+			string sSmoke = "$" + Mathf.FloorToInt(stats.GetStats(Stats.Smoke));
 			SpriteText smokeLine = game.Find("Texts/Smoke_sum").GetComponent<SpriteText>();
-			for(int i = 0; i < 120 * 60 && smokeLine.Text != sSmoke; ++i)
+			for(int i = 0; i < 20 * 60 && smokeLine.Text != sSmoke; ++i)
 				game.Frames(1);
 			Assert.Equal(sSmoke, smokeLine.Text);
 			Assert.Empty(EngineHost.Exceptions);

@@ -500,9 +500,7 @@ namespace UnityEngine
             var ops = s_pendingOps;
             s_pendingOps = new List<AsyncOperation>();
             RunDestroys();
-            foreach (var go in s_gos.ToArray())
-                if (!go.m_destroyed && !go.m_isAsset && go.transform.m_parent == null && !go.m_dontDestroy) DestroyGameObject(go);
-            Compact();
+            DestroyScene(false);
 
             string name = s_build.Levels[index];
             Application.m_loadedLevelName = name;
@@ -533,8 +531,14 @@ namespace UnityEngine
         public static void Shutdown()
         {
             s_quit = true;
+            DestroyScene(true);
+        }
+
+        // Destroys the scene's root objects, those kept by DontDestroyOnLoad too when all is true.
+        static void DestroyScene(bool all)
+        {
             foreach (var go in s_gos.ToArray())
-                if (!go.m_destroyed && !go.m_isAsset && go.transform.m_parent == null) DestroyGameObject(go);
+                if (!go.m_destroyed && !go.m_isAsset && go.transform.m_parent == null && (all || !go.m_dontDestroy)) DestroyGameObject(go);
             Compact();
         }
 

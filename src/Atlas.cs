@@ -37,7 +37,7 @@ public class Atlas
     {
 		// Tries the strip first and falls back to plain triangles.
 		int[] triangles = MeshMat.sharedMesh.GetTriangleStrip(nSubMeshIdx);
-		if (triangles == null)
+		if (triangles.Length == 0)
 		{
 			triangles = MeshMat.sharedMesh.GetTriangles(nSubMeshIdx);
 		}
@@ -178,6 +178,8 @@ public class Atlas
             if (m_NewTextureOfAtlas != null)
             {
                 m_NewMaterialOfAtlas.mainTexture = m_NewTextureOfAtlas;
+                // Shared meshes already remapped in the editor, each with its submesh.
+                List<KeyValuePair<Mesh, int>> sharedDone = new List<KeyValuePair<Mesh, int>>();
 
                 foreach (MeshInfo MeshD in m_MeshInfoList)
                 {
@@ -199,7 +201,12 @@ public class Atlas
                         MaterialsArrayOnScene[MeshD.m_SubMeshIdx] = m_NewMaterialOfAtlas;
                         MeshD.m_Mesh.renderer.sharedMaterials = MaterialsArrayOnScene;
 
-                        RecomputeUV(MeshD.m_Mesh.sharedMesh, MeshD.m_SubMeshIdx, MeshD.m_nAtlasPart);
+                        KeyValuePair<Mesh, int> shared = new KeyValuePair<Mesh, int>(MeshD.m_Mesh.sharedMesh, MeshD.m_SubMeshIdx);
+                        if (!sharedDone.Contains(shared))
+                        {
+                            sharedDone.Add(shared);
+                            RecomputeUV(MeshD.m_Mesh.sharedMesh, MeshD.m_SubMeshIdx, MeshD.m_nAtlasPart);
+                        }
                     }
 
                 }

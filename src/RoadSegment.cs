@@ -173,6 +173,9 @@ public class RoadSegment : MonoBehaviour
 		
 		if (mf) 
 		{
+			// A rebuild replaces the mesh of the previous build.
+			if (mf.sharedMesh != null)
+				Destroy(mf.sharedMesh);
 			mf.sharedMesh = finalMesh;
 			mf.sharedMesh.RecalculateBounds();
 		}
@@ -197,6 +200,8 @@ public class RoadSegment : MonoBehaviour
 		
 		if (mfWalls) 
 		{
+			if (mfWalls.sharedMesh != null)
+				Destroy(mfWalls.sharedMesh);
 			mfWalls.sharedMesh = finalWallMesh;
 			mfWalls.sharedMesh.RecalculateBounds();
 		}

@@ -41,9 +41,14 @@ public class RoadTunnelOccluder : MonoBehaviour
 		// Colliders are only touched in play mode; in the editor they are left as they are.
 		if (m_flareOcculders != null && Application.isPlaying)
 		{
-			// Void mesh of colliders before calculating new ones in case of geometry modification.
+			// Void mesh of colliders before calculating new ones in case of geometry modification,
+			// and destroy the previous ones.
 			for (int i=0; i<3; ++i)
+			{
+				if (m_flareOcculders[i].sharedMesh != null)
+					Destroy(m_flareOcculders[i].sharedMesh);
 				m_flareOcculders[i].sharedMesh = null;
+			}
 		}
 
 		if (bGenerate)

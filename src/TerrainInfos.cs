@@ -115,11 +115,14 @@ public class TerrainInfos : MonoBehaviour {
 		}
 		
 		Renderer[] renderers = t.GetComponentsInChildren<Renderer>(true);
+		ZoneInfos zi = t.GetComponent<ZoneInfos>();
 		
 		foreach(Renderer rd in renderers)
 		{
-			// Enables one renderer per frame.
+			// Enables one renderer per frame, until the zone is set the other way.
 			yield return null;
+			if( zi != null && zi.m_bIsVisible != bEnabled )
+				yield break;
 			
 			rd.enabled = bEnabled;
 		}

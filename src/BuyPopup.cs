@@ -128,8 +128,7 @@ public class BuyPopup : MonoBehaviour {
 
 	void Update()
 	{
-		// Layer 8 is compared against the Buy button for all three buttons, so the ACTIVE
-		// highlight of Ok and Cancel also follows Buy's layer.
+		// A pressed (ACTIVE) button is highlighted only while it is on layer 8 (GUI), that is shown.
 		if (m_Buy.controlState == UIButton.CONTROL_STATE.OVER || (m_Buy.controlState == UIButton.CONTROL_STATE.ACTIVE && m_Buy.gameObject.layer == 8))
 		{
 			m_buyScroll.SetControlState(UIButton.CONTROL_STATE.OVER);
@@ -139,7 +138,7 @@ public class BuyPopup : MonoBehaviour {
 			m_buyScroll.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 		}
 
-		if (m_Ok.controlState == UIButton.CONTROL_STATE.OVER || (m_Ok.controlState == UIButton.CONTROL_STATE.ACTIVE && m_Buy.gameObject.layer == 8))
+		if (m_Ok.controlState == UIButton.CONTROL_STATE.OVER || (m_Ok.controlState == UIButton.CONTROL_STATE.ACTIVE && m_Ok.gameObject.layer == 8))
 		{
 			m_okScroll.SetControlState(UIButton.CONTROL_STATE.OVER);
 		}
@@ -148,7 +147,7 @@ public class BuyPopup : MonoBehaviour {
 			m_okScroll.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 		}
 
-		if (m_Cancel.controlState == UIButton.CONTROL_STATE.OVER || (m_Cancel.controlState == UIButton.CONTROL_STATE.ACTIVE && m_Buy.gameObject.layer == 8))
+		if (m_Cancel.controlState == UIButton.CONTROL_STATE.OVER || (m_Cancel.controlState == UIButton.CONTROL_STATE.ACTIVE && m_Cancel.gameObject.layer == 8))
 		{
 			m_cancelScroll.SetControlState(UIButton.CONTROL_STATE.OVER);
 		}

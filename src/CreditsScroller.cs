@@ -122,7 +122,7 @@ public class CreditsScroller : MonoBehaviour {
 		}
 
 		// Drops a leading byte order mark (U+FEFF) so the first line's prefix is still read.
-		if (sContent[0].GetHashCode() == 65279)
+		if (sContent[0] == '\uFEFF')
 		{
 			sContent = sContent.Substring(1);
 		}

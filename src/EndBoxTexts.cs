@@ -140,8 +140,7 @@ public class EndBoxTexts : MonoBehaviour
 			{
 				if(text != null)
 				{
-					// The counter keeps running after this loop, so the check on m_SumArray below
-					// compares against indices offset by the title count.
+					// The target line is hidden outside career, its title here and its sum below.
 					if(nNbStarWonToDisplay != (int)StateEarnMoney.TARGET)
 					{
 						text.SetColor(Color.white);
@@ -154,9 +153,10 @@ public class EndBoxTexts : MonoBehaviour
 				nNbStarWonToDisplay++;
 			}
 			
+			nNbStarWonToDisplay = 0;
 			foreach (SpriteText text in m_SumArray)
 			{
-				if(nNbStarWonToDisplay != (int)StateEarnMoney.TRUCKER)
+				if(nNbStarWonToDisplay != (int)StateEarnMoney.TARGET)
 				{
 					text.SetColor(Color.white);
 				}

@@ -418,6 +418,7 @@ public class RootMenu : MonoBehaviour
 			m_CarDollarPrice.Text								= lwLangManager.GetInstance().GetString("str_menu_notAvailable");
 			m_CarLock.renderer.enabled  						= true;
 			m_CarDollar.renderer.enabled						= false;
+			m_CarDollarOver.renderer.enabled					= false;
 			m_CarDollarPrice.renderer.enabled					= true;
 			return;
 		}
@@ -450,6 +451,7 @@ public class RootMenu : MonoBehaviour
 		} else if(!ctx.IsCarUnlockable(nCurrentCar) && !m_BuyPopup.IsPopupOpened) {
 			m_CarLock.renderer.enabled  						= true;
 			m_CarDollar.renderer.enabled						= false;
+			m_CarDollarOver.renderer.enabled					= false;
 			m_CarDollarPrice.renderer.enabled					= true;
 		}
     }

@@ -68,6 +68,7 @@ public class TextLine : MonoBehaviour {
 	
 	public void SetText(string text) {
 		m_fScrollTime = 0;
+		m_fInitialText = text;
 		m_Text.Text = text;
 		m_fTextLength = m_Text.GetWidth(m_Text.Text);
 	}

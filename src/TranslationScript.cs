@@ -57,8 +57,9 @@ public class TranslationScript : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// The delegate is only removed when the object is destroyed during a level load.
-		if(Application.isLoadingLevel)
+		// The delegate is removed from the manager while it exists; none is made for it when the
+		// game quits.
+		if(lwLangManager.HasInstance)
 		{
 			lwLangManager.GetInstance().RemoveLanguageChangedDelegate(LanguageChangeDelegate);
 		}

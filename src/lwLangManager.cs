@@ -26,6 +26,11 @@ public class lwLangManager : MonoBehaviour
 		return Instance;
 	}
 
+	public static bool HasInstance
+	{
+		get { return s_instance != null; }
+	}
+
 	public bool IsInitialized
 	{
 		get { return m_bIsInitialized; }
@@ -63,7 +68,8 @@ public class lwLangManager : MonoBehaviour
 	// Clean Memory.
 	void OnDestroy()
 	{
-		s_instance = null;
+		if (s_instance == this)
+			s_instance = null;
 		m_languageDelegate = null;
 	}
 	

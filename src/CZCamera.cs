@@ -356,9 +356,9 @@ public class CZCamera : MonoBehaviour
                     // two-thirds of the base value.
                     float distance = Mathf.Lerp(this.lowSpeedDistance[this.CameraMode], this.highSpeedDistance[this.CameraMode], speedFactor) * (this.lowSpeedFOV / camera.fieldOfView);
                     // The lerped value is treated as the slant distance, and this gives the
-                    // horizontal leg. For example, sqrt(5² - 1.2²) ≈ 4.85. Distance must be at
-                    // least the height, or Sqrt returns NaN.
-                    distance = Mathf.Sqrt((distance * distance) - (this.camSmoothFollow.height * this.camSmoothFollow.height));
+                    // horizontal leg. For example, sqrt(5² - 1.2²) ≈ 4.85. A distance below the
+                    // height puts the camera straight above the car.
+                    distance = Mathf.Sqrt(Mathf.Max(0f, (distance * distance) - (this.camSmoothFollow.height * this.camSmoothFollow.height)));
                     this.camSmoothFollow.distance = distance;
                 }
             }

@@ -32,8 +32,7 @@ public class GameSingleton : MonoBehaviour
                 // Look for it
                 sObject = GameObject.Find("GameSingleton");
 
-                // Finding an existing object reuses it, but a new component is still always added
-                // to it, so an object that already holds a GameSingleton gets a second one.
+                // Finding an existing object reuses it, and the GameSingleton it already holds.
                 if (sObject == null)
                 {
                     // Create the game object
@@ -41,7 +40,9 @@ public class GameSingleton : MonoBehaviour
                 }
 
                 // Add the game singleton...
-                s_instance = sObject.AddComponent<GameSingleton>();
+                s_instance = sObject.GetComponent<GameSingleton>();
+                if (s_instance == null)
+                    s_instance = sObject.AddComponent<GameSingleton>();
 
                 // Make sure we don't destroy on reload levels
                 DontDestroyOnLoad(sObject);

@@ -1294,9 +1294,9 @@ public class GameState : MonoBehaviour
                 distanceRatioArray[i + 1] = -1000;
             }
         }
-        // The remaining HUD slots, up to 4 cars, are filled with -1000 to hide them, matching the
-        // initial array set in InitHUD.
-        for (; i < 3; ++i)
+        // The remaining HUD slots, up to the array's end, are filled with -1000 to hide them,
+        // matching the initial array set in InitHUD.
+        for (; i < distanceRatioArray.Length - 1; ++i)
         {
             distanceRatioArray[i + 1] = -1000;
         }
@@ -1550,6 +1550,10 @@ public class GameState : MonoBehaviour
                 listReward.Add(null);
             }
 		}
+		else
+		{
+			listReward.Add(null);
+		}
 		
 		//** Calcul des valeurs
 		if (nCupRaceIndex == 0 && nCupIndex == 0)
@@ -1589,6 +1593,10 @@ public class GameState : MonoBehaviour
                 {
                     strCar = langMan.GetString("str_menu_car" + nCarNumber);
                     listReward.Add(strCar);
+                }
+                else
+                {
+                    listReward.Add(null);
                 }
 			}
             else
@@ -2105,11 +2113,10 @@ public class GameState : MonoBehaviour
         float otherOrigAngularDrag = otherRb.angularDrag;
         otherRb.drag = 0.5f;
         otherRb.angularDrag = 10f;
-        if (balanceEnergy)
+        if (balanceEnergy && otherRb.velocity.sqrMagnitude > 0f)
         {
             // This sets the other body's mass so its kinetic energy is a quarter of the player's,
-            // using m_other = v_p² * m_p / (4 * v_o²). An other body at zero speed gives a
-            // division by zero.
+            // using m_other = v_p² * m_p / (4 * v_o²). An other body at zero speed keeps its mass.
             otherRb.mass = playerRb.velocity.sqrMagnitude * playerRb.mass / (otherRb.velocity.sqrMagnitude * 4);
         }
 

@@ -347,9 +347,7 @@ public static class RacePrefabs
 			camera.AddComponent<ContrastStretchEffect>();
 			camera.AddComponent<BloomAndLensFlares>();
 			camera.AddComponent<CamSmoothFollow>();
-			// The top-down view puts the camera 22 × 60 / FOV away and 15 up, so the FOV stays
-			// under 88°.
-			camera.AddComponent<CZCamera>().highSpeedFOV = 85f;
+			camera.AddComponent<CZCamera>();
 			return camera;
 		}
 	}

@@ -12,6 +12,7 @@ public class SimpleTrafficVehicle : TrafficVehicleBase
 	/// </summary>
 	public override void SetVisible (bool bIsVisible)
 	{
+		m_bIsVisible = false;
 		if(instance != null && bIsVisible)
 		{
 			GameObject visualElt = instance.visual;

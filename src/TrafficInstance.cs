@@ -116,8 +116,8 @@ public class TrafficInstance
 
 	public override string ToString()
 	{
-		// Throws if bubble is null, e.g. after Cleanup.
+		// With no bubble, e.g. after Cleanup, the bubble index reads -1.
 		return string.Format("[{0}] flags={5}, bubble index={1}, bubble path index={2}, vehicle={3}, visual={4}"
-		                     , nameUID, bubble.nGlobalBubbleIndex, fBubblePathIndex, vehicle, visual, state);
+		                     , nameUID, bubble != null ? bubble.nGlobalBubbleIndex : -1, fBubblePathIndex, vehicle, visual, state);
 	}
 }

@@ -856,7 +856,7 @@ public class lwCar_FX : MonoBehaviour
         m_bIsCarInFriction = false;
         if (m_car.bUsedInCutScene)
         {
-            if (m_sparks.sparksEmitter != null)
+            if (m_sparks && m_sparks.sparksEmitter != null)
             {
                 m_sparks.sparksEmitter.ClearParticles();
             }

@@ -754,8 +754,12 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		CarControl.enabled = false;
 	}
 	
+	// Set for the whole fade, so a condition that lasts through it asks for no second respawn.
+	private bool m_bIsRespawning = false;
+
 	public IEnumerator FadedRespawn(bool bNextValideSpawn)
 	{
+		m_bIsRespawning = true;
 		yield return StartCoroutine(m_Hud.FadeOut(0.25f, Color.white));
 
 		// The debug forward respawn steps 32 road points ahead, respawning at each.
@@ -773,6 +777,7 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		}
 
 		yield return StartCoroutine(m_Hud.FadeIn(0.25f, Color.white));
+		m_bIsRespawning = false;
 	}
 	
 	public void Respawn(Vector3 position, Quaternion rotation)
@@ -946,7 +951,7 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		
 		// Respawn on request or when stuck: wrong way above 5 s, spinning above 2 s, upside down
 		// above 1 s, or fallen below the road.
-		if (GameSingleton.Instance.gameState.phase != GameState.Phase.EndOfRace && 
+		if (GameSingleton.Instance.gameState.phase != GameState.Phase.EndOfRace && !m_bIsRespawning &&
 			(Input.GetButtonDown("Respawn") && !m_bUsedInCutScene ||
 			(wrongWayDuration > m_fWrongWayDurationBound) ||
 			highAngVelDuration > 2 ||
@@ -1267,7 +1272,7 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		
 		// Airborne when neither diagonal pair is compressed; an extension below 1 counts as a
 		// wheel touching.
-		isJumping = !((elFr < 1 && erRr < 1) || (erFr < 1) || (elRr < 1));
+		isJumping = !((elFr < 1 && erRr < 1) || (erFr < 1 && elRr < 1));
 		
 		// Grounded needs some anti-roll load and both wheels of one diagonal compressed, so a
 		// single wheel contact is not enough.

@@ -66,6 +66,20 @@ public class BootTests
 	}
 
 	[Fact]
+	public void TheGameSingletonOnTheSceneObjectIsTheOneUsed()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			game.Start();
+			GameObject go = GameSingleton.Instance.gameObject;
+			Object.Destroy(GameSingleton.Instance);
+			game.Frames(1);
+			GameSingleton onScene = go.AddComponent<GameSingleton>();
+			Assert.Same(onScene, GameSingleton.Instance);
+		}
+	}
+
+	[Fact]
 	public void SavedGameComesBackAfterARestart()
 	{
 		using(GameRunner game = new GameRunner())

@@ -15,12 +15,14 @@ public class RaceTests
 
 	/// <summary>
 	/// From a new game to the start of a race: Solo, the mode (FreeRun or Career), the cup if any,
-	/// then the race picked twice.
+	/// then the race picked twice; inMenu runs first in the menu.
 	/// </summary>
-	static GameState StartRace(GameRunner game, string sMode, string sCup, string sRace)
+	static GameState StartRace(GameRunner game, string sMode, string sCup, string sRace, System.Action inMenu = null)
 	{
 		game.Start();
 		game.RunUntilLevel("menu");
+		if(inMenu != null)
+			inMenu();
 		game.Seconds(2);
 		Go(game, "Solo");
 		Go(game, sMode);
@@ -80,6 +82,9 @@ public class RaceTests
 			string sRankLine = new string[] { "1st", "2nd", "3rd", "4th" }[nRank - 1]
 				+ string.Format("   {0:00}:{1:00}.{2:00}", (int)fTime / 60, (int)fTime % 60, (int)(fTime * 100f) % 100);
 			Assert.Contains(sRankLine, game.Texts());
+			// Outside career the target line is hidden, its title and its sum.
+			Assert.Equal(0f, game.Find("Texts/Target").GetComponent<SpriteText>().color.a);
+			Assert.Equal(0f, game.Find("Texts/Target_sum").GetComponent<SpriteText>().color.a);
 			game.Tap("EndMenuButton");
 			game.RunUntilLevel("menu");
 			game.Seconds(3);
@@ -169,6 +174,53 @@ public class RaceTests
 			for(int i = 0; i < 20 * 60 && smokeLine.Text != sSmoke; ++i)
 				game.Frames(1);
 			Assert.Equal(sSmoke, smokeLine.Text);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TwoAIsAndTheTopDownViewAtFullBoostRaceOn()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			GameState race = StartRace(game, "FreeRun", null, "Race0", () =>
+			{
+				GameSingleton.Instance.config.AICount = 2;
+				GameSingleton.Instance.context.SetIsMicromachine(true);
+			});
+			CamSmoothFollow follow = (CamSmoothFollow)Object.FindObjectOfType(typeof(CamSmoothFollow));
+			bool bDistanceKept = true;
+			for(int i = 0; i < 20 * 60; ++i)
+			{
+				Drive(race, true);
+				game.Frames(1);
+				bDistanceKept &= !float.IsNaN(follow.distance);
+			}
+			Assert.Equal(GameState.Phase.Racing, race.phase);
+			Assert.True(bDistanceKept);
+			Assert.Contains(game.Texts(), t => t.StartsWith("Pos ") && t.EndsWith("/3"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ACarUnderTheRoadIsPutBackOnItOnce()
+	{
+		using(GameRunner game = new GameRunner())
+		{
+			GameState race = StartRacing(game, "Race0");
+			game.Seconds(2);
+			Rigidbody car = race.playerObj.rigidbody;
+			Vector3 v3Under = car.position - 20f * race.playerObj.transform.up;
+			car.position = car.transform.position = v3Under;
+			for(int i = 0; i < 60 && (car.position - v3Under).magnitude < 10f; ++i)
+				game.Frames(1);
+			Assert.True((car.position - v3Under).magnitude >= 10f);
+
+			// Put back on the road, it drives on through the fade.
+			car.velocity = 20f * race.playerObj.transform.forward;
+			game.Frames(5);
+			Assert.True(car.velocity.magnitude > 10f);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

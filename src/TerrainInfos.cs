@@ -42,7 +42,7 @@ public class TerrainInfos : MonoBehaviour {
 		m_zoneInfosArray = new ZoneInfos[nNumChilds];
 		m_bIsActivatedArray = new bool[nNumChilds];
 
-		int num = 0;
+		int nNumZones = 0;
 		foreach( Transform t in trans)
 		{
 			foreach( Transform child in t)
@@ -52,7 +52,7 @@ public class TerrainInfos : MonoBehaviour {
 					ZoneInfos zi = child.GetComponent<ZoneInfos>();
 					if( zi != null )
 					{
-						m_zoneInfosArray[num++] = zi;
+						m_zoneInfosArray[nNumZones++] = zi;
 					}
 				}
 			}
@@ -60,13 +60,13 @@ public class TerrainInfos : MonoBehaviour {
 
 		// Hides everything at once with flags false, so the following ActivateZone calls see a
 		// change and reveal each zone gradually.
-		for( int i=0; i<num; i++ )
+		for( int i=0; i<nNumZones; i++ )
 		{
 			m_bIsActivatedArray[i] = false;
 			SetActivateZone( i, false, false );
 		}
 
-		for( int i=0; i<num; i++ )
+		for( int i=0; i<nNumZones; i++ )
 		{
 			ActivateZone( i, true );
 		}
@@ -157,8 +157,8 @@ public class TerrainInfos : MonoBehaviour {
 				float fMeshRadiusSquare = fMeshRadius * fMeshRadius;
 				// For radius 20 and far clip 1000, this holds 70² = 4900, used for zones behind
 				// the camera; the next holds 1120² = 1254400, used for zones ahead.
-				float fJudgeLengthInFrontSquare = fJudgeLengthInBack * fJudgeLengthInBack;
-				float fJudgeLengthInBackSquare = fJudgeLengthInFront * fJudgeLengthInFront;
+				float fJudgeLengthInBackSquare = fJudgeLengthInBack * fJudgeLengthInBack;
+				float fJudgeLengthInFrontSquare = fJudgeLengthInFront * fJudgeLengthInFront;
 				Vector3 vDist = camPos - (zi.transform.root.position + zi.m_v3Center);
 
 				if( zi.m_bShowZone )
@@ -173,11 +173,11 @@ public class TerrainInfos : MonoBehaviour {
 					{
 						// vDist points from the zone centre to the camera, so a positive value
 						// means the zone lies behind the camera.
-						float f = Vector3.Dot( camDir, vDist );
+						float fDot = Vector3.Dot( camDir, vDist );
 
-						if( f > 0.0f )
+						if( fDot > 0.0f )
 						{
-							if( fDistanceSquare > fJudgeLengthInFrontSquare )
+							if( fDistanceSquare > fJudgeLengthInBackSquare )
 							{
 								ActivateZone( nZone, false );
 							}
@@ -188,7 +188,7 @@ public class TerrainInfos : MonoBehaviour {
 						}
 						else
 						{
-							if( fDistanceSquare < fJudgeLengthInBackSquare )
+							if( fDistanceSquare < fJudgeLengthInFrontSquare )
 							{
 								ActivateZone( nZone, true );
 							}

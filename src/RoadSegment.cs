@@ -74,9 +74,7 @@ public class RoadSegment : MonoBehaviour
 		wallMeshes [0].name = "WallMesh0";
 		wallMeshes [1] = new Mesh();
 		wallMeshes [1].name = "WallMesh1";
-		// Despite the name this is the local-to-world matrix, applied to every strip before
-		// combining.
-		Matrix4x4 worldToLocal = transform.localToWorldMatrix;
+		Matrix4x4 localToWorld = transform.localToWorldMatrix;
 
 		for (int nSubMeshIdx=0; nSubMeshIdx<nSubMeshCount; ++nSubMeshIdx)
 		{
@@ -121,7 +119,7 @@ public class RoadSegment : MonoBehaviour
 				// vertex count and pair layout.
 				wallMeshes[0].SetTriangles(triangles, 0);
 				combineWalls [0].mesh = wallMeshes [0];
-				combineWalls [0].transform = worldToLocal;
+				combineWalls [0].transform = localToWorld;
 			} 
 			else if (nSubMeshIdx == nSubMeshCount - 1) 
 			{
@@ -142,7 +140,7 @@ public class RoadSegment : MonoBehaviour
 				wallMeshes[1].uv = wallUv;
 				wallMeshes[1].SetTriangles(triangles, 0);
 				combineWalls [1].mesh = wallMeshes [1];
-				combineWalls [1].transform = worldToLocal;
+				combineWalls [1].transform = localToWorld;
 			}
 
 			subMeshes[nSubMeshIdx].vertices = vertices;
@@ -153,7 +151,7 @@ public class RoadSegment : MonoBehaviour
 			subMeshes[nSubMeshIdx].SetTriangles(triangles, 0);
 			
 			combineMesh[nSubMeshIdx].mesh = subMeshes[nSubMeshIdx];
-			combineMesh[nSubMeshIdx].transform = worldToLocal;
+			combineMesh[nSubMeshIdx].transform = localToWorld;
 		}
 
 		// final road mesh

@@ -187,7 +187,7 @@ public class Atlas
                     // shared assets are changed for every user.
                     if (Application.isPlaying)
                     {
-                        Debug.Log(string.Empty + m_NewMaterialOfAtlas.name + " - mesh " + MeshD.m_Mesh.name + " - submesh " + MeshD.m_SubMeshIdx + " - part " + MeshD.m_nAtlasPart);
+                        Debug.Log(m_NewMaterialOfAtlas.name + " - mesh " + MeshD.m_Mesh.name + " - submesh " + MeshD.m_SubMeshIdx + " - part " + MeshD.m_nAtlasPart);
 
                         Material[] MaterialsArrayOnScene = MeshD.m_Mesh.renderer.materials;
                         MaterialsArrayOnScene[MeshD.m_SubMeshIdx] = m_NewMaterialOfAtlas;

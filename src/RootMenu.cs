@@ -568,10 +568,10 @@ public class RootMenu : MonoBehaviour
 			
 			ctx.UnlockCar( ctx.selectedCar );
 
-            WireFrame[] crappArray = m_PlayerCars[ctx.selectedCar].GetComponentsInChildren<WireFrame>();
-            foreach (WireFrame crapp in crappArray)
+            WireFrame[] wireFrameArray = m_PlayerCars[ctx.selectedCar].GetComponentsInChildren<WireFrame>();
+            foreach (WireFrame wireFrame in wireFrameArray)
             {
-                crapp.DisableWireFrame();
+                wireFrame.DisableWireFrame();
             }
 			// The car's customisation and upgrades are refreshed after the wireframe is removed.
 			m_PlayerCars[ctx.selectedCar].GetComponent<lwCar_Custom>().UpdateCustom();
@@ -597,9 +597,9 @@ public class RootMenu : MonoBehaviour
     public void InitButton()
 	{
 		GameContext ctx = GameSingleton.Instance.context;
-		bool res = ctx.GetIsMicromachine();
+		bool bMicromachine = ctx.GetIsMicromachine();
 
-		if( res ){
+		if( bMicromachine ){
 			// m_modState 0 means helicam, which is the Micromachine camera, and 1 means free
 			// camera; ChangeStateCameraMod cycles it.
 			m_modState = 0;
@@ -613,21 +613,21 @@ public class RootMenu : MonoBehaviour
     public void ChangeStateCameraMod()
     {
 		GameContext ctx = GameSingleton.Instance.context;
-        bool res = false;
+        bool bMicromachine = false;
 		// The state alternates 0 and 1; wrapping to 0 turns Micromachine on.
 		m_modState++;
         if (m_modState > 1)
         {
 	     m_modState = 0;
-            res = true;
+            bMicromachine = true;
 			m_TitleButton.Text = lwLangManager.GetInstance().GetString( "str_menu_camera_helicam" );
         }
         else
         {
-            res = false ;
+            bMicromachine = false ;
 			m_TitleButton.Text = lwLangManager.GetInstance().GetString( "str_menu_camera_libre" );
         }
-		ctx.SetIsMicromachine(res) ;
+		ctx.SetIsMicromachine(bMicromachine) ;
     }
 
 	public void CarClicked()
@@ -914,11 +914,11 @@ public class RootMenu : MonoBehaviour
 			{
 				ctx.NetworkPrefabInstance = Instantiate(nprefab, Vector3.zero, Quaternion.identity) as GameObject;
 				ctx.NetworkPrefabInstance.transform.parent = ctx.transform;
-				UDPConnection shell = ctx.NetworkPrefabInstance.GetComponent<UDPConnection>();
+				UDPConnection udpCon = ctx.NetworkPrefabInstance.GetComponent<UDPConnection>();
 
-				if(shell != null)
+				if(udpCon != null)
 				{
-					shell.Host();
+					udpCon.Host();
 
 					m_TopBar.m_TextBar.ForceHidden();
 					

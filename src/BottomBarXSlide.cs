@@ -520,7 +520,7 @@ public class BottomBarXSlide : MonoBehaviour
     public void DisplayCurrentSelection(UIButton button, int nIdx, BarMode nBarMode)
     {
         #region Secret helper
-        int nMarginExtraNameUpgrade = -1;
+        int nUpgradeDescIdx = -1;
         float fTextMargin = 10.0f;
         GameContext context = GameSingleton.Instance.context;
         // Split keeps the captured prefix, so a name like "UpgrTurbo" gives ["", "Upgr", "Turbo"].
@@ -608,15 +608,15 @@ public class BottomBarXSlide : MonoBehaviour
 
             // Any other suffix leaves -1 and gives the ID "str_menu_DUpgr-1".
             if (szSplitElement[2] == "BullBar")
-                nMarginExtraNameUpgrade = 0;
+                nUpgradeDescIdx = 0;
             else if (szSplitElement[2] == "Rims")
-                nMarginExtraNameUpgrade = 1;
+                nUpgradeDescIdx = 1;
             else if (szSplitElement[2] == "Spoiler")
-                nMarginExtraNameUpgrade = 2;
+                nUpgradeDescIdx = 2;
             else if (szSplitElement[2] == "Turbo")
-                nMarginExtraNameUpgrade = 3;
+                nUpgradeDescIdx = 3;
 
-            m_TSTextDefil.TextID = "str_menu_DUpgr" + nMarginExtraNameUpgrade;
+            m_TSTextDefil.TextID = "str_menu_DUpgr" + nUpgradeDescIdx;
 
         }
         else // don't show version on Color, Sticker and lang
@@ -798,27 +798,27 @@ public class BottomBarXSlide : MonoBehaviour
                     UIButton curButton = null;
                     bool bHasCurButton = false;
                     int iCurrentIdx = 0;
-                    int iCurCurIdx = 0;
+                    int iCurButtonIdx = 0;
                     foreach (UIButton tempButton in butArray)
                     {
                         if (tempButton.controlState == UIButton.CONTROL_STATE.OVER)
                         {
                             curButton = tempButton;
                             bHasCurButton = true;
-                            iCurCurIdx = iCurrentIdx;
+                            iCurButtonIdx = iCurrentIdx;
                             break;
                         }
                         else if (tempButton.controlState == UIButton.CONTROL_STATE.ACTIVE)
                         {
                             curButton = tempButton;
                             bHasCurButton = true;
-                            iCurCurIdx = iCurrentIdx;
+                            iCurButtonIdx = iCurrentIdx;
                         }
                         ++iCurrentIdx;
                     }
                     if (bHasCurButton)
                     {
-                        DisplayCurrentSelection(curButton, iCurCurIdx, mode);
+                        DisplayCurrentSelection(curButton, iCurButtonIdx, mode);
                     }
                     else
                     {
@@ -932,27 +932,27 @@ public class BottomBarXSlide : MonoBehaviour
                     UIButton curButton = null;
                     bool bHasCurButton = false;
                     int iCurrentIdx = 0;
-                    int iCurCurIdx = 0;
+                    int iCurButtonIdx = 0;
                     foreach (UIButton tempButton in butArray)
                     {
                         if (tempButton.controlState == UIButton.CONTROL_STATE.OVER)
                         {
                             curButton = tempButton;
                             bHasCurButton = true;
-                            iCurCurIdx = iCurrentIdx;
+                            iCurButtonIdx = iCurrentIdx;
                             break;
                         }
                         else if (tempButton.controlState == UIButton.CONTROL_STATE.ACTIVE)
                         {
                             curButton = tempButton;
                             bHasCurButton = true;
-                            iCurCurIdx = iCurrentIdx;
+                            iCurButtonIdx = iCurrentIdx;
                         }
                         ++iCurrentIdx;
                     }
                     if (bHasCurButton)
                     {
-                        DisplayCurrentSelection(curButton, iCurCurIdx, mode);
+                        DisplayCurrentSelection(curButton, iCurButtonIdx, mode);
                     }
                     else
                     {

@@ -3,7 +3,7 @@ using UnityEngine;
 [RequireComponent(typeof(SpriteText))]
 public class TextLine : MonoBehaviour {
 	private SpriteText m_Text;
-	private string m_fInitialText = string.Empty;
+	private string m_sInitialText = string.Empty;
 	private float m_fScreenWidth;
 	private float m_fTextLength;
 	private float m_fScrollTime;
@@ -16,9 +16,9 @@ public class TextLine : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		m_Text = GetComponent<SpriteText>();
-		m_fInitialText = m_Text.text;
+		m_sInitialText = m_Text.text;
 		m_fScreenWidth = Screen.width;
-		m_fTextLength = m_Text.GetWidth(m_fInitialText);
+		m_fTextLength = m_Text.GetWidth(m_sInitialText);
 		m_v3LocalPos = transform.localPosition;
 	}
 	
@@ -37,19 +37,19 @@ public class TextLine : MonoBehaviour {
 				// Find the prefix that we need to hide
 				string hiddenPrefix;
 				int i = 0;
-				hiddenPrefix = m_fInitialText.Substring(0, i + 1);
+				hiddenPrefix = m_sInitialText.Substring(0, i + 1);
 				while(m_Text.GetWidth(hiddenPrefix) < fScrollWidth)
 				{
 					++i;
-					hiddenPrefix = m_fInitialText.Substring(0, i + 1);
+					hiddenPrefix = m_sInitialText.Substring(0, i + 1);
 				}
 				
-				hiddenPrefix = m_fInitialText.Substring(i);
+				hiddenPrefix = m_sInitialText.Substring(i);
 				
 				// Find the most suffix that we can add while staying under m_fWidthMax
 				while(m_Text.GetWidth(hiddenPrefix) > (m_fWidthMax + 4.0f))
 				{
-					hiddenPrefix = m_fInitialText.Substring(i, hiddenPrefix.Length - 1);
+					hiddenPrefix = m_sInitialText.Substring(i, hiddenPrefix.Length - 1);
 				}	
 				
 				m_Text.Text = hiddenPrefix;
@@ -68,7 +68,7 @@ public class TextLine : MonoBehaviour {
 	
 	public void SetText(string text) {
 		m_fScrollTime = 0;
-		m_fInitialText = text;
+		m_sInitialText = text;
 		m_Text.Text = text;
 		m_fTextLength = m_Text.GetWidth(m_Text.Text);
 	}

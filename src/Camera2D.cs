@@ -16,7 +16,7 @@ public class Camera2D : MonoBehaviour {
 		Camera camera = GetComponent<Camera>();
 		s_Height = camera.orthographicSize;
 
-		s_Width =(float)Screen.width / (float)Screen.height * camera.orthographicSize;
+		s_Width =(float)Screen.width / Screen.height * camera.orthographicSize;
 	
 	}
 

@@ -64,7 +64,7 @@ public class Stats_Sliders : MonoBehaviour
 			float accelRange = GameSingleton.Instance.config.Upgrade_AccelerationRange[currentCar];
 			// The base acceleration value is (car+2)/(count+1), lowered by up to one step by the
 			// upgrade; for example, 5 cars and car 0 give 2/6, about 0.33, with no upgrade.
-			float ValueAcc = ((float)(currentCar + 2) / (float)(carCount + 1)) - (uc.Acceleration/accelRange * (1f / (carCount + 1)));
+			float ValueAcc = ((float)(currentCar + 2) / (carCount + 1)) - (uc.Acceleration/accelRange * (1f / (carCount + 1)));
 			m_AccelerationSlider.Value = Mathf.Lerp(m_AccelerationSlider.Value, ValueAcc, BarSpeed * Time.deltaTime);
 
 			// The base handling value is (count-car)/count plus the upgrade/count; for example,

@@ -187,13 +187,13 @@ public class TopBar : MonoBehaviour {
 	
 	public void RaceClicked(IUIObject obj) {
 		// Make this track appear as selected
-		UIButton b = (UIButton) obj;
+		UIButton btn = (UIButton) obj;
 		
-		RaceButtonData pData = (RaceButtonData)b.data;
+		RaceButtonData pData = (RaceButtonData)btn.data;
 		
 		if(m_nSelectedRace == -1)
 		{
-			b.SetControlState(UIButton.CONTROL_STATE.ACTIVE);
+			btn.SetControlState(UIButton.CONTROL_STATE.ACTIVE);
 			m_nSelectedRace = pData.m_nGlobalRaceIndex;
 			m_nSelectedCup = pData.m_nCupIndex;
 			m_nSelectedCupRaceIdx = pData.m_nCupRaceIndex;
@@ -246,19 +246,19 @@ public class TopBar : MonoBehaviour {
 				{
 					lwLangManager langMgr = lwLangManager.GetInstance();
 					
-					RaceConfig r = AssetHolder.get().GetCupConfig(m_nSelectedCup).m_Races[m_nSelectedCupRaceIdx];
+					RaceConfig raceConfig = AssetHolder.get().GetCupConfig(m_nSelectedCup).m_Races[m_nSelectedCupRaceIdx];
 					Goal[] goals = null;
 					if(starCount == 0)
 					{
-						goals = r.Star1Goals;
+						goals = raceConfig.Star1Goals;
 					}
 					else if(starCount == 1)
 					{
-						goals = r.Star2Goals;
+						goals = raceConfig.Star2Goals;
 					}
 					else if(starCount == 2 || starCount == 3)
 					{
-						goals = r.Star3Goals;
+						goals = raceConfig.Star3Goals;
 					}
 					if(goals != null && goals.Length > 0)
 					{

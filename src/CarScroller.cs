@@ -34,9 +34,9 @@ public class CarScroller : MonoBehaviour {
 		{							
 			m_BottomBar.m_TextBar.SetText(lwLangManager.GetInstance().GetString("str_menu_buycar"));
 			m_BottomBar.m_TextBar.SetVisible(true);
-			MeshRenderer[] mesh =  m_BottomBar.m_TextBar.transform.GetComponentsInChildren<MeshRenderer>();
+			MeshRenderer[] meshRenderers =  m_BottomBar.m_TextBar.transform.GetComponentsInChildren<MeshRenderer>();
 			
-			foreach (MeshRenderer meshRenderer in mesh)
+			foreach (MeshRenderer meshRenderer in meshRenderers)
 			{
 				if (meshRenderer.CompareTag("BarBottom"))
 				{

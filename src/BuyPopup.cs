@@ -376,10 +376,10 @@ public class BuyPopup : MonoBehaviour {
 	{
 		// Half the shared width; Buy and Cancel text move to -half and +half, Ok keeps its
 		// captured position.
-		float fBuyWidth = m_Buy.width * 0.5f;
+		float fHalfWidth = m_Buy.width * 0.5f;
 
 		m_textButton[0].transform.localPosition = new Vector3(v3OkPos.x, v3OkPos.y, v3OkPos.z);
-		m_textButton[1].transform.localPosition = new Vector3(-fBuyWidth, v3BuyPos.y, v3BuyPos.z);
-		m_textButton[2].transform.localPosition = new Vector3(fBuyWidth, v3CancelPos.y, v3CancelPos.z);
+		m_textButton[1].transform.localPosition = new Vector3(-fHalfWidth, v3BuyPos.y, v3BuyPos.z);
+		m_textButton[2].transform.localPosition = new Vector3(fHalfWidth, v3CancelPos.y, v3CancelPos.z);
 	}
 }

@@ -135,13 +135,13 @@ public class EndBoxTexts : MonoBehaviour
 		else
 		{
 			//set the stars and their colors away ( career is a compo)
-			int nNbStarWonToDisplay = 0;
+			int nLineIdx = 0;
 			foreach (SpriteText text in m_SumTitleArray)
 			{
 				if(text != null)
 				{
 					// The target line is hidden outside career, its title here and its sum below.
-					if(nNbStarWonToDisplay != (int)StateEarnMoney.TARGET)
+					if(nLineIdx != (int)StateEarnMoney.TARGET)
 					{
 						text.SetColor(Color.white);
 					}
@@ -150,13 +150,13 @@ public class EndBoxTexts : MonoBehaviour
 						text.SetColor(invisible);
 					}
 				}
-				nNbStarWonToDisplay++;
+				nLineIdx++;
 			}
 			
-			nNbStarWonToDisplay = 0;
+			nLineIdx = 0;
 			foreach (SpriteText text in m_SumArray)
 			{
-				if(nNbStarWonToDisplay != (int)StateEarnMoney.TARGET)
+				if(nLineIdx != (int)StateEarnMoney.TARGET)
 				{
 					text.SetColor(Color.white);
 				}
@@ -164,7 +164,7 @@ public class EndBoxTexts : MonoBehaviour
 				{
 					text.SetColor(invisible);
 				}
-				nNbStarWonToDisplay++;
+				nLineIdx++;
 			}
 
 			if(m_titleBoxArray != null && m_titleBoxArray.Length == (int)TitleBox.Count)

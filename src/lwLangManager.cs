@@ -150,8 +150,8 @@ public class lwLangManager : MonoBehaviour
 			// Starts at 1 so the header row is skipped.
 			for(int i = 1; i < lines.Length; i++)
 			{
-				string replace = lines[i].Replace("\\n", "\n");
-				string[] csvLine = replace.Split(';');
+				string unescapedLine = lines[i].Replace("\\n", "\n");
+				string[] csvLine = unescapedLine.Split(';');
 				// Lines without a ';' (blank lines, a trailing newline) are ignored. A duplicate
 				// key makes Dictionary.Add throw, and a row with too few columns throws on the
 				// index.

@@ -704,22 +704,20 @@ public class lwCar_FX : MonoBehaviour
 			{
                 AudioSource theSound = m_SoundArray[i];
 
-				// The case values are the indices of MOTOR_LOW, MOTOR_MED and MOTOR_COM in
-				// CAR_SOUND. Reordering that enum would silently mismatch them.
 				switch( i )
 				{
 				default:
-				case 6:
+				case (int)CAR_SOUND.MOTOR_LOW:
 					vol1 = m_CarSoundData.fVolumeRatioLow1;
 					vol2 = m_CarSoundData.fVolumeRatioLow2;
 					fVolRatio = fCurRatio;
 					break;
-				case 7:
+				case (int)CAR_SOUND.MOTOR_MED:
 					vol1 = m_CarSoundData.fVolumeRatioMid1;  
 					vol2 = m_CarSoundData.fVolumeRatioMid2;
 					fVolRatio = fCurRatio + fGear * 0.1f;
 					break;
-				case 8:
+				case (int)CAR_SOUND.MOTOR_COM:
 					vol1 = m_CarSoundData.fVolumeRatioHigh1;
 					vol2 = m_CarSoundData.fVolumeRatioHigh2;
 					fVolRatio = fCurRatio + fGear * 0.1f;

@@ -294,18 +294,18 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		}
 	}
 	
-	private void PatchWhenOverBonusTruck(Transform v3TruckTriggerTransform, bool bPatchRotation, bool bPatchLinearVelocity, bool bPatchAngularVelocity)
+	private void PatchWhenOverBonusTruck(Transform truckTriggerTransform, bool bPatchRotation, bool bPatchLinearVelocity, bool bPatchAngularVelocity)
 	{
 		// Velocity along the truck axis; the car is only pulled onto the truck axis above 50 in
 		// that direction.
-		float fDot = Vector3.Dot(v3PrevFrameVelocity[0], v3TruckTriggerTransform.forward);
+		float fDot = Vector3.Dot(v3PrevFrameVelocity[0], truckTriggerTransform.forward);
 		
 		if (bPatchRotation)
-			m_transform.rotation = Quaternion.Lerp(m_transform.rotation, v3TruckTriggerTransform.rotation, Time.deltaTime);
+			m_transform.rotation = Quaternion.Lerp(m_transform.rotation, truckTriggerTransform.rotation, Time.deltaTime);
 		
 		if (bPatchLinearVelocity && Mathf.Abs(fDot) > 50)
 		{
-			Vector3 v3TargetVelocity = fDot * v3TruckTriggerTransform.forward;
+			Vector3 v3TargetVelocity = fDot * truckTriggerTransform.forward;
 			m_rigidbody.velocity = Vector3.Lerp(m_rigidbody.velocity, v3TargetVelocity, Time.deltaTime);
 		}
 		
@@ -443,9 +443,9 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 	{
 		// Uses velocity from one frame before, as the collision has already altered the current
 		// one.
-		float fWrongWayobs = Vector3.Dot(v3PrevFrameVelocity[1], obstacle.forward);
+		float fSpeedAlongObstacle = Vector3.Dot(v3PrevFrameVelocity[1], obstacle.forward);
 		// Only impacts above 30 along the obstacle axis can crash.
-		if (Mathf.Abs(fWrongWayobs) > 30f)
+		if (Mathf.Abs(fSpeedAlongObstacle) > 30f)
 		{
 			Vector3 v3Point = Vector3.zero;
 			foreach(ContactPoint cp in collision.contacts)
@@ -1262,8 +1262,8 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		
 		m_rigidbody.angularDrag = defaultAngularDrag;
 
-		float rr = CarControl.AntiRollFront.getAntiRollRatio();
-		float ar = CarControl.AntiRollRear.getAntiRollRatio();
+		float frontRollRatio = CarControl.AntiRollFront.getAntiRollRatio();
+		float rearRollRatio = CarControl.AntiRollRear.getAntiRollRatio();
 
 		float elFr = CarControl.AntiRollFront.getExtensionL();
 		float erFr = CarControl.AntiRollFront.getExtensionR();
@@ -1276,7 +1276,7 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		
 		// Grounded needs some anti-roll load and both wheels of one diagonal compressed, so a
 		// single wheel contact is not enough.
-		if ((rr != 0 || ar != 0) &&
+		if ((frontRollRatio != 0 || rearRollRatio != 0) &&
 			((elFr < 1 && erRr < 1) || (erFr < 1 && elRr < 1)))
 		{
             if (isGrounded == false && JumpDuration > 0.3f)
@@ -1356,17 +1356,17 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		
 		RaycastHit hitInfo;
 		
-		float m_downForce = 0;
-		float m_rayDist = 1f;
+		float downForce = 0;
+		float rayDist = 1f;
 				
-		if (Physics.Raycast(m_transform.position, -Vector3.up, out hitInfo, m_rayDist, 1 << LayerMask.NameToLayer("Road")))
+		if (Physics.Raycast(m_transform.position, -Vector3.up, out hitInfo, rayDist, 1 << LayerMask.NameToLayer("Road")))
 		{
 			// Downforce reaches full when the road is close under the car; at 0.5 m hit distance
 			// and average extension 0.25 it is 0.25 * 0.5 * 8 = 1, clamped to 0..1.
-			m_downForce = Mathf.Clamp01(averageExtensionSuspension * (1-hitInfo.distance / m_rayDist) * 8);
+			downForce = Mathf.Clamp01(averageExtensionSuspension * (1-hitInfo.distance / rayDist) * 8);
 		}
 		
-		m_force.force = new Vector3(0, - m_rigidbody.mass * m_downForce, 0);
+		m_force.force = new Vector3(0, - m_rigidbody.mass * downForce, 0);
 
 		// Velocity from position change, so teleports and respawns are included; Respawn resets
 		// the previous position to avoid a huge spike.
@@ -1394,8 +1394,8 @@ public class lwCar_Gameplay : MonoBehaviour, IKinematic, ICutSceneable
 		{
 			// Boost force fades to zero over the last unit below the speed limit and is zero above
 			// it.
-			float onGround = Mathf.Clamp01(speedLimit - speed);
-			m_rigidbody.AddForce(onGround * 20 * Time.deltaTime * m_transform.forward * boostForce, ForceMode.VelocityChange);
+			float limitFade = Mathf.Clamp01(speedLimit - speed);
+			m_rigidbody.AddForce(limitFade * 20 * Time.deltaTime * m_transform.forward * boostForce, ForceMode.VelocityChange);
 		}
 		
 		// Shift the three-frame history oldest first so each slot is copied before being

@@ -116,50 +116,50 @@ public class lwCar_Upgrades : MonoBehaviour
 	{
 		// The array needs at least four entries: bull bars, rims, spoiler and turbo. Any level
 		// above 0 shows the part.
-		bool isb = (equipment[0]>0);
+		bool isEquipped = (equipment[0]>0);
 
         if( Bull_bars != null ) {
-            Bull_bars.renderer.enabled = isb;
+            Bull_bars.renderer.enabled = isEquipped;
         }
 
 
 		// Rims swap the wheel sets, so only one set is ever visible.
-		isb = (equipment[1]>0);
+		isEquipped = (equipment[1]>0);
         if( Wheel_FL_N != null ) {
-            Wheel_FL_N.renderer.enabled = !isb;
+            Wheel_FL_N.renderer.enabled = !isEquipped;
         }
         if( Wheel_FR_N != null ) {
-            Wheel_FR_N.renderer.enabled = !isb;
+            Wheel_FR_N.renderer.enabled = !isEquipped;
         }
         if( Wheel_RL_N != null ) {
-            Wheel_RL_N.renderer.enabled = !isb;
+            Wheel_RL_N.renderer.enabled = !isEquipped;
         }
         if( Wheel_RR_N != null ) {
-            Wheel_RR_N.renderer.enabled = !isb;
+            Wheel_RR_N.renderer.enabled = !isEquipped;
         }
 
         if( Wheel_FL_U != null ) {
-            Wheel_FL_U.renderer.enabled = isb;
+            Wheel_FL_U.renderer.enabled = isEquipped;
         }
         if( Wheel_FR_U != null ) {
-            Wheel_FR_U.renderer.enabled = isb;
+            Wheel_FR_U.renderer.enabled = isEquipped;
         }
         if( Wheel_RL_U != null ) {
-            Wheel_RL_U.renderer.enabled = isb;
+            Wheel_RL_U.renderer.enabled = isEquipped;
         }
         if( Wheel_RR_U != null ) {
-            Wheel_RR_U.renderer.enabled = isb;
+            Wheel_RR_U.renderer.enabled = isEquipped;
         }
 
 
-		isb = (equipment[2]>0);
+		isEquipped = (equipment[2]>0);
         if( Spoiler != null ) {
-            Spoiler.renderer.enabled = isb;
+            Spoiler.renderer.enabled = isEquipped;
         }
 
-		isb = (equipment[3]>0);
+		isEquipped = (equipment[3]>0);
         if( Turbo != null ) {
-            Turbo.renderer.enabled = isb;
+            Turbo.renderer.enabled = isEquipped;
         }
 
 	}	

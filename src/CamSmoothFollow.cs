@@ -51,7 +51,7 @@ public class CamSmoothFollow : MonoBehaviour
         if (this.target)
         {
             Transform transform = base.transform;
-            Vector3 b = this.target.position + this.targetOffset;
+            Vector3 targetPoint = this.target.position + this.targetOffset;
             Vector3 kinematicVelocity = this.m_playerCar.kinematicVelocity;
             // Velocity only steers the heading when moving forward faster than 1 unit/s, so
             // reversing does not swing the camera round.
@@ -59,25 +59,24 @@ public class CamSmoothFollow : MonoBehaviour
             {
                 kinematicVelocity = Vector3.zero;
             }
-            Vector3 normalized = (this.target.forward + kinematicVelocity).normalized;
-            this.CurrentTargetDir = Vector3.Slerp(this.CurrentTargetDir, normalized, this.rotationDamping * deltatime);
+            Vector3 wantedDir = (this.target.forward + kinematicVelocity).normalized;
+            this.CurrentTargetDir = Vector3.Slerp(this.CurrentTargetDir, wantedDir, this.rotationDamping * deltatime);
             Vector3 position = transform.position;
-            Vector3 vector5 = b;
-            vector5 -= this.CurrentTargetDir * this.distance;
-            vector5.y += this.height;
-            position.x = vector5.x;
-            position.z = vector5.z;
+            Vector3 wantedPosition = targetPoint;
+            wantedPosition -= this.CurrentTargetDir * this.distance;
+            wantedPosition.y += this.height;
+            position.x = wantedPosition.x;
+            position.z = wantedPosition.z;
             // Camera vertical speed lags the car's. The difference times 0.15 offsets the height
             // so jumps and drops lag slightly. This uses Time.deltaTime, not the deltatime
             // parameter.
             this.m_fCamVelocityY = Mathf.Lerp(this.m_fCamVelocityY, this.m_fCarVelocityY, Time.deltaTime * 5f);
-            float num = this.m_fCamVelocityY - this.m_fCarVelocityY;
-            this.m_fDeltaVelocityY = Mathf.Lerp(this.m_fDeltaVelocityY, num, Time.deltaTime * 5f);
-            position.y = vector5.y + (this.m_fDeltaVelocityY * 0.15f);
+            this.m_fDeltaVelocityY = Mathf.Lerp(this.m_fDeltaVelocityY, this.m_fCamVelocityY - this.m_fCarVelocityY, Time.deltaTime * 5f);
+            position.y = wantedPosition.y + (this.m_fDeltaVelocityY * 0.15f);
             transform.position = position;
             // Aims half the height above the target point.
-            b += Vector3.up * (this.height * 0.5f);
-            transform.LookAt(b, Vector3.up);
+            targetPoint += Vector3.up * (this.height * 0.5f);
+            transform.LookAt(targetPoint, Vector3.up);
             if (this.m_fVibrationMagnitude > 0f)
             {
                 // Shake is applied after LookAt, so it moves the position without re-aiming.

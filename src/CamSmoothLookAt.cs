@@ -31,14 +31,14 @@ public class CamSmoothLookAt : MonoBehaviour
             {
                 worldCenterOfMass = this.target.position;
             }
-            float d = this.moveSpeed * Time.deltaTime;
-            this.m_Pos += Input.GetAxis("Sideways") * base.transform.right * d;
-            this.m_Pos += Input.GetAxis("Upwards") * base.transform.up * d;
+            float moveStep = this.moveSpeed * Time.deltaTime;
+            this.m_Pos += Input.GetAxis("Sideways") * base.transform.right * moveStep;
+            this.m_Pos += Input.GetAxis("Upwards") * base.transform.up * moveStep;
             // Forward motion is flattened to the horizontal plane so pitch does not change height.
-            this.m_Pos += Input.GetAxis("Forwards") * new Vector3(base.transform.forward.x, 0f, base.transform.forward.z).normalized * d;
+            this.m_Pos += Input.GetAxis("Forwards") * new Vector3(base.transform.forward.x, 0f, base.transform.forward.z).normalized * moveStep;
             base.transform.position = Vector3.Lerp(base.transform.position, this.m_Pos, this.moveDamping * Time.deltaTime);
-            Quaternion b = Quaternion.LookRotation(worldCenterOfMass - base.transform.position);
-            base.transform.rotation = Quaternion.Slerp(base.transform.rotation, b, Time.deltaTime * this.damping);
+            Quaternion wantedRotation = Quaternion.LookRotation(worldCenterOfMass - base.transform.position);
+            base.transform.rotation = Quaternion.Slerp(base.transform.rotation, wantedRotation, Time.deltaTime * this.damping);
             if (this.m_Camera)
             {
                 this.m_fov -= Input.GetAxis("Mouse ScrollWheel") * this.fovSensitivity;

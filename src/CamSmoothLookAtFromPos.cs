@@ -26,8 +26,8 @@ public class CamSmoothLookAtFromPos : MonoBehaviour
             }
             // Rotation is set first because the position uses the new forward. A negative
             // positionZ places the camera behind along its view.
-            Quaternion b = Quaternion.LookRotation(worldCenterOfMass - base.transform.position);
-            base.transform.rotation = Quaternion.Slerp(base.transform.rotation, b, Time.deltaTime * this.damping);
+            Quaternion wantedRotation = Quaternion.LookRotation(worldCenterOfMass - base.transform.position);
+            base.transform.rotation = Quaternion.Slerp(base.transform.rotation, wantedRotation, Time.deltaTime * this.damping);
             if (this.pos)
             {
                 base.transform.position = ((this.pos.transform.position + (Vector3.up * this.positionY)) + (base.transform.forward * this.positionZ));

@@ -116,20 +116,20 @@ public class CZCamera : MonoBehaviour
         // UpdateCamera skips the blur.
         if (QualitySettings.GetQualityLevel() < 5)
         {
-            GlowEffect component = base.GetComponent<GlowEffect>();
-            if (component != null)
+            GlowEffect glow = base.GetComponent<GlowEffect>();
+            if (glow != null)
             {
-                UnityEngine.Object.Destroy(component);
+                UnityEngine.Object.Destroy(glow);
             }
-            ContrastStretchEffect script = base.GetComponent<ContrastStretchEffect>();
-            if (script != null)
+            ContrastStretchEffect contrastStretch = base.GetComponent<ContrastStretchEffect>();
+            if (contrastStretch != null)
             {
-                UnityEngine.Object.Destroy(script);
+                UnityEngine.Object.Destroy(contrastStretch);
             }
-            BloomAndLensFlares effect = base.GetComponent<BloomAndLensFlares>();
-            if (effect != null)
+            BloomAndLensFlares bloom = base.GetComponent<BloomAndLensFlares>();
+            if (bloom != null)
             {
-                UnityEngine.Object.Destroy(effect);
+                UnityEngine.Object.Destroy(bloom);
             }
             if (this.blurPostProcess != null)
             {
@@ -281,7 +281,7 @@ public class CZCamera : MonoBehaviour
         mask |= 4;
         if (!carVisible)
         {
-            mask |= 1 << (LayerMask.NameToLayer("PlayerCarRenderer") & 0x1f);
+            mask |= 1 << LayerMask.NameToLayer("PlayerCarRenderer");
         }
         // The camera renders every layer except the GUI layers, layer 2 and, when hidden, the
         // player car.

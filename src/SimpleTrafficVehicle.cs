@@ -101,9 +101,9 @@ public class SimpleTrafficVehicle : TrafficVehicleBase
 		{
 			Vector3 v3Forward = m_transform.forward;
 			Vector3 v3VisualForward = m_visuals[0].transform.forward;
-			// Yaw difference in degrees between visual and vehicle (57.29578 is 180/pi), used as
-			// the wheel steering angle.
-			float fAngle = 57.29578f * (Mathf.Atan2(v3VisualForward.z, v3VisualForward.x) - Mathf.Atan2(v3Forward.z, v3Forward.x));
+			// Yaw difference in degrees between visual and vehicle, used as the wheel steering
+			// angle.
+			float fAngle = Mathf.Rad2Deg * (Mathf.Atan2(v3VisualForward.z, v3VisualForward.x) - Mathf.Atan2(v3Forward.z, v3Forward.x));
 			if(m_prevPoint != null && m_nextPoint != null)
 			{
 				// Speed scaled by the current segment length, so the spin rate follows the

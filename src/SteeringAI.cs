@@ -330,7 +330,7 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 			Vector3 v3VisualDir = visual.transform.forward;
 			// Heading difference in the XZ plane in degrees. It is not wrapped, so it can exceed
 			// ±180.
-			float fVisualAngle = 57.29578f * (Mathf.Atan2(v3VisualDir.z, v3VisualDir.x)-Mathf.Atan2(v3VehicleDir.z, v3VehicleDir.x));
+			float fVisualAngle = Mathf.Rad2Deg * (Mathf.Atan2(v3VisualDir.z, v3VisualDir.x)-Mathf.Atan2(v3VehicleDir.z, v3VehicleDir.x));
 
 			if(m_prevPoint != null && m_nextPoint != null)
 			{

@@ -197,23 +197,23 @@ public class GameContext : MonoBehaviour
 	{
 		// The instance is detached and the fields are cleared before the connection is closed and
 		// the object destroyed, so nothing reads the network object while it is being torn down.
-		GameObject object_ = this.NetworkPrefabInstance;
+		GameObject networkObj = this.NetworkPrefabInstance;
 		
-		if(object_ != null)
+		if(networkObj != null)
 		{
-			object_.transform.parent = null;
+			networkObj.transform.parent = null;
 			
 			this.NetworkPrefabInstance = null;
 			
 			this.netRcpMsg = null;
 			
-			UDPConnection	netUDPCon = object_.GetComponent <UDPConnection> (); 
+			UDPConnection	netUDPCon = networkObj.GetComponent <UDPConnection> (); 
 			
 			// UDPConnection is expected on the prefab. Without it this call throws before the
 			// object is destroyed.
 			netUDPCon.Disconnect();
 			
-            Destroy (object_);
+            Destroy (networkObj);
 			
 			sNetDebugLog = string.Empty;
 		}
@@ -638,9 +638,9 @@ public class GameContext : MonoBehaviour
 	/// </summary>
 	public void	ModifyCash(int nCashGain)
 	{
-		long lCashGain = m_GameSave.playerData.Cash + (long)nCashGain;
+		long lNewCash = m_GameSave.playerData.Cash + (long)nCashGain;
 		
-		if(lCashGain > int.MaxValue)
+		if(lNewCash > int.MaxValue)
 		{
 			m_GameSave.playerData.Cash = int.MaxValue;
 		}
@@ -653,10 +653,10 @@ public class GameContext : MonoBehaviour
 		// on the call where that record first goes from below the threshold to at or above it.
 		if(m_GameSave.playerData.Cash > m_GameSave.successData.nMaximumCash)
 		{
-			const int dtamntos_de_plata = 10000000;
+			const int LOT_OF_CASH = 10000000;
 			int nOldMaxCash = m_GameSave.successData.nMaximumCash;
 			m_GameSave.successData.nMaximumCash = m_GameSave.playerData.Cash;
-			if(nOldMaxCash < dtamntos_de_plata && m_GameSave.successData.nMaximumCash >= dtamntos_de_plata)
+			if(nOldMaxCash < LOT_OF_CASH && m_GameSave.successData.nMaximumCash >= LOT_OF_CASH)
 			{
 				Debug.Log("Success ! You saved 10.000.000$ !!!");
 				GameCenterSuccess(GameCenterIdx.GC_LOT_OF_CASH);

@@ -1205,7 +1205,7 @@ public class GameContext : MonoBehaviour
 				if(m_GameSave.successData.nArrivedFirstOneCount == nArrivedFirstOneCountArr[i])
 				{
 					Debug.Log("Success ! You finished first one " + nArrivedFirstOneCountArr[i] + " times !!!");
-					GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_FIRST_ONE_3 + i));
+					GameCenterSuccess(GameCenterIdx.GC_FIRST_ONE_3 + i);
 				}
 			}
 			
@@ -1227,7 +1227,7 @@ public class GameContext : MonoBehaviour
 					if(fMinEarlyTime >= arrMinEarlyTime[i] && fFirstTimeMinusEarlyTime < arrMinEarlyTime[i])
 					{
 						Debug.Log("Success ! You finished first with minus of " + arrMinEarlyTime[i] + "s early !!!");
-						GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_MINUS_EARLY_1 + i));
+						GameCenterSuccess(GameCenterIdx.GC_MINUS_EARLY_1 + i);
 					}
 				}
 			}
@@ -1246,7 +1246,7 @@ public class GameContext : MonoBehaviour
 					if(fMaxEarlyTime <= arrMaxEarlyTime[i] && fFirstTimeMinusEarlyTime > arrMaxEarlyTime[i])
 					{
 						Debug.Log("Success ! You finished first with plus of " + arrMaxEarlyTime[i] + "s early !!!");
-						GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_PLUS_EARLY_10 + i));
+						GameCenterSuccess(GameCenterIdx.GC_PLUS_EARLY_10 + i);
 					}
 				}
 			}
@@ -1316,7 +1316,7 @@ public class GameContext : MonoBehaviour
 				&& m_GameSave.successData.fTotalDistance >= fTotalDistanceInMeter)
 			{
 				Debug.Log("Success ! You have a total distance of " + arrTotalDistance[i] + "km !!!");
-				GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_DIRT_KM_20 + i));
+				GameCenterSuccess(GameCenterIdx.GC_DIRT_KM_20 + i);
 			}
 		}
 	}
@@ -1351,7 +1351,7 @@ public class GameContext : MonoBehaviour
 				&& m_GameSave.successData.fDriftDistance >= fTotalDriftDistanceInMeter)
 			{
 				Debug.Log("Success ! You made a total drift distance of " + arrTotalDriftDistance[i] + "km !!!");
-				GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_DRIFT_KM_20 + i));
+				GameCenterSuccess(GameCenterIdx.GC_DRIFT_KM_20 + i);
 			}
 		}
 		
@@ -1388,7 +1388,7 @@ public class GameContext : MonoBehaviour
 				&& m_GameSave.successData.fAirDistance >= fTotalAirDistanceInMeter)
 			{
 				Debug.Log("Success ! You made a total jump distance of " + arrTotalAirDistance[i] + "km !!!");
-				GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_JUMP_KM_10 + i));
+				GameCenterSuccess(GameCenterIdx.GC_JUMP_KM_10 + i);
 			}
 		}
 		

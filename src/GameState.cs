@@ -684,17 +684,17 @@ public class GameState : MonoBehaviour
 	private void InitFinishLine(NeverEndingPath pathAdapter, TrafficManager trafficManager)
     {
 		int nControlPointIndexOfEndTrack = pathAdapter.pathService.GetTrackConfig(m_nEndTrackIndex).finishControlPointIndex;
-		Transform v3ParentTransform;
+		Transform trParent;
 		Vector3 v3LocalTranslation;
 		IList<PathPoint> listToUse = pathAdapter.GetWrapperForLevel(m_nEndControlPointIndex - nControlPointIndexOfEndTrack,
-			1, pathAdapter.VisualSubdivisionLevel, out v3LocalTranslation, out v3ParentTransform);
+			1, pathAdapter.VisualSubdivisionLevel, out v3LocalTranslation, out trParent);
 		// Control points are 16 path points apart at this subdivision level, and the finish line
 		// is placed one point past the finish control point.
 		PathPoint pathPoint = listToUse[nControlPointIndexOfEndTrack * 16 + 1];
 
 		GameObject goFinishLine = (GameObject)Instantiate(AssetHolder.get().FinishLine_Prefab);
         Transform trFinishLine = goFinishLine.transform;
-		trFinishLine.parent = v3ParentTransform;
+		trFinishLine.parent = trParent;
 		trFinishLine.localPosition = v3LocalTranslation + pathPoint.v3Position;
         trFinishLine.localRotation = Quaternion.LookRotation(pathPoint.v3Tangent, pathPoint.v3Normal);
 
@@ -836,8 +836,8 @@ public class GameState : MonoBehaviour
             for(int i = 0; i < context.nOtherCount; ++i)
             {
                 float fOffset = fCarStart + fCarInterval * context.others[i].nId;
-                Vector3 tr = (v3InitialPosition + Vector3.right * fOffset);
-                GameObject visualObj = (GameObject)Instantiate(AssetHolder.get().GetMenu_Car(context.others[i].nCarId), tr, rotInit);
+                Vector3 v3GhostPosition = (v3InitialPosition + Vector3.right * fOffset);
+                GameObject visualObj = (GameObject)Instantiate(AssetHolder.get().GetMenu_Car(context.others[i].nCarId), v3GhostPosition, rotInit);
                 visualObj.tag = "Ghost";
                 visualObj.layer = LayerMask.NameToLayer("Ghost");
                 lwCar_Custom customs = visualObj.GetComponent<lwCar_Custom>();
@@ -1521,7 +1521,7 @@ public class GameState : MonoBehaviour
 
 		AssetHolder ah = AssetHolder.get();
 		int nCupCount = ah.GetCupCount();
-		int nCarName = context.selectedCar;
+		int nSelectedCar = context.selectedCar;
 
         int nCarNumber = nCupNumber - 1;
 		string strCar = null;
@@ -1620,7 +1620,7 @@ public class GameState : MonoBehaviour
             {
                 for (int j = 0; j < 4; ++j)
                 {
-                    if (IsUpgradeRewardable(context, nbPlayerStars, nNbStarsWin, nCarName, i, j))
+                    if (IsUpgradeRewardable(context, nbPlayerStars, nNbStarsWin, nSelectedCar, i, j))
                     {
                         if (i == (int)Upgrades.BULL)
                             strUpgrade = langMan.GetString("str_menu_bullbar");
@@ -1660,9 +1660,9 @@ public class GameState : MonoBehaviour
 		return listReward;
 	}
 
-    private bool IsUpgradeRewardable(GameContext context, int nNbCurrentStar, int nNbStarAfterWin, int nCarName, int nUpgrade, int nLevelUp)
+    private bool IsUpgradeRewardable(GameContext context, int nNbCurrentStar, int nNbStarAfterWin, int nCar, int nUpgrade, int nLevelUp)
     {
-        int nLimit = context.GetStarCountForUpgradeUnlockable(nCarName, nUpgrade, nLevelUp);
+        int nLimit = context.GetStarCountForUpgradeUnlockable(nCar, nUpgrade, nLevelUp);
         // This is true only when this race's stars cross the unlock threshold, not when the
         // threshold was already reached.
         if (nNbCurrentStar < nLimit && (nNbCurrentStar + nNbStarAfterWin) >= nLimit)

@@ -53,7 +53,7 @@ public struct CarData : ISerializable
         UpgradeUnlocked = new int[4*4];
         // Each slot starts with level 0 equipped.
         UpgradeEquiped 	= new int[4];
-        StickerUnlocked 	= new bool[5];
+        StickerUnlocked 	= new bool[GameContext.STICKER_COUNT];
         for (int i = 0; i < 4; i++)
         {
             for (int j = 0; j < 4; j++)
@@ -63,7 +63,7 @@ public struct CarData : ISerializable
             }
             UpgradeEquiped[i] = 0;
         }
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameContext.STICKER_COUNT; i++)
         {
             StickerUnlocked[i] = false;
         }

@@ -1587,7 +1587,7 @@ public class GameState : MonoBehaviour
 		{
 			// Cars are offered only after even-numbered cups. For cup number 4 this checks
 			// pTabCups[2], and car 3 is the candidate while the car number is below 5.
-			if (!pTabCups[nCupNumber - nCupNumber / 2] && bIsUnlockableReward && nCarNumber < 5)
+			if (!pTabCups[nCupNumber - nCupNumber / 2] && bIsUnlockableReward && nCarNumber < GameContext.CAR_COUNT)
             {
                 if (!sdata.carsData[nCarNumber].isCarUnlocked)
                 {

@@ -258,8 +258,8 @@ public struct CareerData : ISerializable
         for(int i = 0; i < nCareerCupCount; i++)
         {
             // Cups that cost nothing to unlock start unlocked.
-            bool nUnlocked = assetHolder.GetCupConfig(i).m_nPriceToUnlock == 0;
-            CareerCupUnlock[i] = nUnlocked;
+            bool bUnlocked = assetHolder.GetCupConfig(i).m_nPriceToUnlock == 0;
+            CareerCupUnlock[i] = bUnlocked;
 			int nCareerRaceCount = assetHolder.GetCupConfig(i).m_Races.Length;
             CareerStarCupCount[i] = new int[nCareerRaceCount];
             CareerCupRaceUnlock[i] = new bool[nCareerRaceCount];

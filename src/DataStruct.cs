@@ -53,7 +53,7 @@ public struct CarData : ISerializable
         UpgradeUnlocked = new int[4*4];
         // Each slot starts with level 0 equipped.
         UpgradeEquiped 	= new int[4];
-        StickerUnlocked 	= new bool[5];
+        StickerUnlocked 	= new bool[GameContext.STICKER_COUNT];
         for (int i = 0; i < 4; i++)
         {
             for (int j = 0; j < 4; j++)
@@ -63,7 +63,7 @@ public struct CarData : ISerializable
             }
             UpgradeEquiped[i] = 0;
         }
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameContext.STICKER_COUNT; i++)
         {
             StickerUnlocked[i] = false;
         }
@@ -258,8 +258,8 @@ public struct CareerData : ISerializable
         for(int i = 0; i < nCareerCupCount; i++)
         {
             // Cups that cost nothing to unlock start unlocked.
-            bool nUnlocked = assetHolder.GetCupConfig(i).m_nPriceToUnlock == 0;
-            CareerCupUnlock[i] = nUnlocked;
+            bool bUnlocked = assetHolder.GetCupConfig(i).m_nPriceToUnlock == 0;
+            CareerCupUnlock[i] = bUnlocked;
 			int nCareerRaceCount = assetHolder.GetCupConfig(i).m_Races.Length;
             CareerStarCupCount[i] = new int[nCareerRaceCount];
             CareerCupRaceUnlock[i] = new bool[nCareerRaceCount];

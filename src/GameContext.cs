@@ -197,23 +197,23 @@ public class GameContext : MonoBehaviour
 	{
 		// The instance is detached and the fields are cleared before the connection is closed and
 		// the object destroyed, so nothing reads the network object while it is being torn down.
-		GameObject object_ = this.NetworkPrefabInstance;
+		GameObject networkObj = this.NetworkPrefabInstance;
 		
-		if(object_ != null)
+		if(networkObj != null)
 		{
-			object_.transform.parent = null;
+			networkObj.transform.parent = null;
 			
 			this.NetworkPrefabInstance = null;
 			
 			this.netRcpMsg = null;
 			
-			UDPConnection	netUDPCon = object_.GetComponent <UDPConnection> (); 
+			UDPConnection	netUDPCon = networkObj.GetComponent <UDPConnection> (); 
 			
 			// UDPConnection is expected on the prefab. Without it this call throws before the
 			// object is destroyed.
 			netUDPCon.Disconnect();
 			
-            Destroy (object_);
+            Destroy (networkObj);
 			
 			sNetDebugLog = string.Empty;
 		}
@@ -638,9 +638,9 @@ public class GameContext : MonoBehaviour
 	/// </summary>
 	public void	ModifyCash(int nCashGain)
 	{
-		long lCashGain = m_GameSave.playerData.Cash + (long)nCashGain;
+		long lNewCash = m_GameSave.playerData.Cash + (long)nCashGain;
 		
-		if(lCashGain > int.MaxValue)
+		if(lNewCash > int.MaxValue)
 		{
 			m_GameSave.playerData.Cash = int.MaxValue;
 		}
@@ -653,10 +653,10 @@ public class GameContext : MonoBehaviour
 		// on the call where that record first goes from below the threshold to at or above it.
 		if(m_GameSave.playerData.Cash > m_GameSave.successData.nMaximumCash)
 		{
-			const int dtamntos_de_plata = 10000000;
+			const int LOT_OF_CASH = 10000000;
 			int nOldMaxCash = m_GameSave.successData.nMaximumCash;
 			m_GameSave.successData.nMaximumCash = m_GameSave.playerData.Cash;
-			if(nOldMaxCash < dtamntos_de_plata && m_GameSave.successData.nMaximumCash >= dtamntos_de_plata)
+			if(nOldMaxCash < LOT_OF_CASH && m_GameSave.successData.nMaximumCash >= LOT_OF_CASH)
 			{
 				Debug.Log("Success ! You saved 10.000.000$ !!!");
 				GameCenterSuccess(GameCenterIdx.GC_LOT_OF_CASH);
@@ -1205,7 +1205,7 @@ public class GameContext : MonoBehaviour
 				if(m_GameSave.successData.nArrivedFirstOneCount == nArrivedFirstOneCountArr[i])
 				{
 					Debug.Log("Success ! You finished first one " + nArrivedFirstOneCountArr[i] + " times !!!");
-					GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_FIRST_ONE_3 + i));
+					GameCenterSuccess(GameCenterIdx.GC_FIRST_ONE_3 + i);
 				}
 			}
 			
@@ -1227,7 +1227,7 @@ public class GameContext : MonoBehaviour
 					if(fMinEarlyTime >= arrMinEarlyTime[i] && fFirstTimeMinusEarlyTime < arrMinEarlyTime[i])
 					{
 						Debug.Log("Success ! You finished first with minus of " + arrMinEarlyTime[i] + "s early !!!");
-						GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_MINUS_EARLY_1 + i));
+						GameCenterSuccess(GameCenterIdx.GC_MINUS_EARLY_1 + i);
 					}
 				}
 			}
@@ -1246,7 +1246,7 @@ public class GameContext : MonoBehaviour
 					if(fMaxEarlyTime <= arrMaxEarlyTime[i] && fFirstTimeMinusEarlyTime > arrMaxEarlyTime[i])
 					{
 						Debug.Log("Success ! You finished first with plus of " + arrMaxEarlyTime[i] + "s early !!!");
-						GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_PLUS_EARLY_10 + i));
+						GameCenterSuccess(GameCenterIdx.GC_PLUS_EARLY_10 + i);
 					}
 				}
 			}
@@ -1316,7 +1316,7 @@ public class GameContext : MonoBehaviour
 				&& m_GameSave.successData.fTotalDistance >= fTotalDistanceInMeter)
 			{
 				Debug.Log("Success ! You have a total distance of " + arrTotalDistance[i] + "km !!!");
-				GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_DIRT_KM_20 + i));
+				GameCenterSuccess(GameCenterIdx.GC_DIRT_KM_20 + i);
 			}
 		}
 	}
@@ -1351,7 +1351,7 @@ public class GameContext : MonoBehaviour
 				&& m_GameSave.successData.fDriftDistance >= fTotalDriftDistanceInMeter)
 			{
 				Debug.Log("Success ! You made a total drift distance of " + arrTotalDriftDistance[i] + "km !!!");
-				GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_DRIFT_KM_20 + i));
+				GameCenterSuccess(GameCenterIdx.GC_DRIFT_KM_20 + i);
 			}
 		}
 		
@@ -1388,7 +1388,7 @@ public class GameContext : MonoBehaviour
 				&& m_GameSave.successData.fAirDistance >= fTotalAirDistanceInMeter)
 			{
 				Debug.Log("Success ! You made a total jump distance of " + arrTotalAirDistance[i] + "km !!!");
-				GameCenterSuccess((GameCenterIdx)(GameCenterIdx.GC_JUMP_KM_10 + i));
+				GameCenterSuccess(GameCenterIdx.GC_JUMP_KM_10 + i);
 			}
 		}
 		

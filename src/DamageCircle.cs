@@ -58,7 +58,7 @@ public class DamageCircle : MonoBehaviour
 
 			// Averaging the corner UVs samples a single texel near the frame centre, so the whole
 			// fan takes one flat texture colour from the shared atlas.
-			UVZero /= (float)nbUVs;
+			UVZero /= nbUVs;
 		}
 
 		// Create triangles
